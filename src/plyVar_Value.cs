@@ -1,0 +1,49 @@
+using System;
+using UnityEngine;
+
+namespace plyBloxKit
+{
+[plyBlockAttribute("Common", "Values", "plyVar", BlockType.Variable, 
+	Order=5,
+	ShowInList=false, 
+	ReturnValueType=typeof(plyVar_Value),
+	ReturnValueString="Return - plyVar Object",
+	Description="A plyVar value.")]
+public class plyVar_Value : plyValue_Block
+{
+	[plyBlockField("Value", ShowValue=true)]
+	public plyVar value;
+	
+	public plyVar RunAndGetVariable()
+	{
+		// An invalid block skips Run and returns whatever is stored.
+		if (!blockIsValid)
+		{
+			return value;
+		}
+		Run (BlockReturn.OK);
+		return value;
+	}
+	public override object RunAndGetValue()
+	{
+		if (!blockIsValid)
+		{
+			// This returns the plyVar itself when invalid, but the value it holds otherwise, so
+			// the result type differs by state.
+			return value;
+		}
+		Run (BlockReturn.OK);
+		// This throws if value is null.
+		return value.GetValue();
+	}
+	
+	public override string ToString()
+	{
+		if (value!=null)
+		{
+			return value.ToString();
+		}
+		return "";
+	}
+}
+}
