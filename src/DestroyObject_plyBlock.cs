@@ -34,11 +34,11 @@ namespace plyBloxKit
 				// destruction at the end of the frame.
 				if (delay>0)
 				{
-					Destroy(obj, delay);
+					UnityEngine.Object.Destroy(obj, delay);
 				}
 				else
 				{
-					Destroy(obj);
+					UnityEngine.Object.Destroy(obj);
 				}
 				return BlockReturn.OK;
 			}

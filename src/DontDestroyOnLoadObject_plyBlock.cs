@@ -29,7 +29,7 @@ namespace plyBloxKit
 			{
 				// On a GameObject or Component this keeps the whole transform hierarchy across
 				// scene loads.
-				DontDestroyOnLoad(obj);
+				UnityEngine.Object.DontDestroyOnLoad(obj);
 				return BlockReturn.OK;
 			}
 			Log( LogType.Error, "The Target is invalid.");

@@ -53,14 +53,14 @@ namespace plyBloxKit
 				// to zero or identity.
 				if (pos!=null || rot!=null)
 				{
-					res = Instantiate(
+					res = UnityEngine.Object.Instantiate(
 						obj,
 						pos==null?Vector3.zero:pos.RunAndGetVector3(),
 						rot==null?Quaternion.identity:Quaternion.Euler(rot.RunAndGetVector3()));
 				}
 				else
 				{
-					res = Instantiate(obj);
+					res = UnityEngine.Object.Instantiate(obj);
 				}
 				// Saving is optional; the clone is still created when no variable is given or it
 				// resolves to null.

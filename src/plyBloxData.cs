@@ -317,7 +317,7 @@ namespace plyBloxKit {
             int fieldsAdded = 0;
             for (int i = 0; i < fields.Length; i++) {
                 object fieldValue = fields[i].GetValue(obj);
-                FieldData fdata = SerializeField(fields[i], fieldValue, _savedBlocks); if (fdata != null) { cn.Add(fdata); fieldsAdded++; }
+                FieldData fd = SerializeField(fields[i], fieldValue, _savedBlocks); if (fd != null) { cn.Add(fd); fieldsAdded++; }
             }
             // An object whose fields all fail to serialize gives null here, and the caller logs it
             // as an unsupported type.
