@@ -52,6 +52,7 @@ namespace plyBloxKit
 		
 		public override BlockReturn Run (BlockReturn param)
 		{
+			value = null;
 			// An empty target means the owning GameObject.
 			GameObject obj = (target==null?owningBlox.gameObject:target.RunAndGetGameObject());
 			if (obj != null)
@@ -139,7 +140,7 @@ namespace plyBloxKit
 			{
 				Log (LogType.Error, "Failed to get the target object.");
 			}
-			// Every non-silent failure ends here, and value keeps its last result.
+			// Every non-silent failure ends here, with value left null.
 			return BlockReturn.Error;
 		}
 	}
