@@ -210,6 +210,7 @@ namespace plyBloxKit
       if (enteredState)
       {
         enteredState = false;
+        stateChanged = false;
         OnEnterState();
         if (stateChanged)
         {
