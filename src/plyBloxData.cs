@@ -441,6 +441,9 @@ namespace plyBloxKit {
                     if (this.eventActive.Count > i) ev.active = this.eventActive[i];
                     events.Add(ev);
                 } else {
+                    // A null placeholder keeps every later event at its saved index, which the
+                    // block data refers to. It is removed once the blocks are linked.
+                    events.Add(null);
                     Debug.LogError("The Event Type could not be found: " + this.eventTypes[i]);
                 }
             }
@@ -452,7 +455,7 @@ namespace plyBloxKit {
                     if (this.blockActive.Count > b) block.active = this.blockActive[b];
                     blocks.Add(block);
                     // if it is the entry point for an event then assign it so
-                    for (int ev = 0; ev < this.eventFirstBlock.Count; ev++) if (this.eventFirstBlock[ev] == b) { events[ev].firstBlock = block; break; }
+                    for (int ev = 0; ev < this.eventFirstBlock.Count; ev++) if (this.eventFirstBlock[ev] == b && events[ev] != null) { events[ev].firstBlock = block; break; }
                 } else {
                     // A null placeholder keeps every later block at its saved index, so the link
                     // indices and plyBlock field indices stay valid. Links that point at the
@@ -487,7 +490,8 @@ namespace plyBloxKit {
                     b.owningEvent = (blockLink.eventIdx < 0 ? null : events[blockLink.eventIdx]);
                     if (b.owningEvent != null) b.owningEvent.blocks.Add(b);
                     // call oncreate
-                    if (owningBlox != null) {
+                    // Blocks of a skipped event are left out of the run, so Created is not called.
+                    if (owningBlox != null && b.owningEvent != null) {
                         // Created runs for each block in saved order, before later blocks have had
                         // their fields and links set. It should not depend on blocks further down
                         // the list.
@@ -495,6 +499,7 @@ namespace plyBloxKit {
                     }
                 }
             }
+            events.RemoveAll(e => e == null);
             // trim event blocks array to improve memory usage a tiny amount - we cant trim the arrays for blocks, fields, arrays, or all their arrays because we need the extra space on the fly at runtime
             for (int i = 0; i < events.Count; i++) events[i].blocks.TrimExcess();
             events.TrimExcess();
