@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+using System.Reflection;
+using plyBloxKit;
+using UnityEngine;
+using Xunit;
+
+namespace plyBloxKit.Tests
+{
+    public enum Mood { Calm, Angry }
+
+    public class Pair
+    {
+        public int count;
+        public string label;
+    }
+
+    /// <summary>
+    /// A block of the test's own with a field of every kind plyBloxData saves.
+    /// </summary>
+    public class FieldKinds_plyBlock : plyBlock
+    {
+        [plyBlockField("flag")] public bool flag;
+        [plyBlockField("letter")] public char letter;
+        [plyBlockField("number")] public int number;
+        [plyBlockField("amount")] public float amount;
+        [plyBlockField("text")] public string text;
+        [plyBlockField("mood")] public Mood mood;
+        [plyBlockField("area")] public Rect area;
+        [plyBlockField("point")] public Vector2 point;
+        [plyBlockField("place")] public Vector3 place;
+        [plyBlockField("tint")] public Color tint;
+        [plyBlockField("other")] public plyBlock other;
+        [plyBlockField("owner object")] public GameObject go;
+        [plyBlockField("clip")] public AnimationClip clip;
+        [plyBlockField("numbers")] public int[] numbers;
+        [plyBlockField("pair")] public Pair pair;
+        public int notSaved;
+    }
+
+    public class BloxDataTests
+    {
+        static Debug_plyBlock Say(string text)
+        {
+            return new Debug_plyBlock { val = new String_Value { value = text } };
+        }
+
+        static List<string> Saved(plyBloxData data, string list)
+        {
+            return (List<string>)typeof(plyBloxData).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
+        }
+
+        [Fact]
+        public void EveryFieldKindAndLinkComesBackAfterSaving()
+        {
+            using (Scene scene = new Scene())
+            {
+                GameObject go = scene.Object("Prop");
+                AnimationClip clip = new AnimationClip { length = 2 };
+                Probe_plyBlock referenced = new Probe_plyBlock { label = "ref" };
+                FieldKinds_plyBlock kinds = new FieldKinds_plyBlock
+                {
+                    flag = true, letter = 'x', number = -7, amount = 2.5f, text = "hi", mood = Mood.Angry,
+                    area = new Rect(1, 2, 3, 4), point = new Vector2(5, 6), place = new Vector3(7, 8, 9),
+                    tint = new Color(0.1f, 0.2f, 0.3f, 0.4f), other = referenced, go = go, clip = clip,
+                    numbers = new[] { 3, 1, 2 }, pair = new Pair { count = 2, label = "two" }, notSaved = 9
+                };
+                Debug_plyBlock inside = Say("inside");
+                Comment_plyBlock container = Scene.Children(new Comment_plyBlock(), inside);
+                Debug_plyBlock off = Say("off");
+                off.active = false;
+                plyEvent hidden = Scene.Event("Hidden", Say("hidden"));
+                hidden.active = false;
+                plyState state = Scene.State("Main", Scene.Event("On Start", kinds, container, off), hidden);
+
+                plyBloxData copy = state.data.Copy();
+                state.data.Cleanup();
+                Assert.Empty(state.data.GetUsedTypes());
+                Assert.Empty(state.data.Deserialize(state, scene.Blox("Empty"), true));
+                List<plyEvent> events = copy.Deserialize(state, scene.Blox("Loader"), true);
+
+                FieldKinds_plyBlock k = (FieldKinds_plyBlock)events[0].firstBlock;
+                Assert.NotSame(kinds, k);
+                Assert.Equal(new object[] { true, 'x', -7, 2.5f, "hi", Mood.Angry, new Rect(1, 2, 3, 4), new Vector2(5, 6), new Vector3(7, 8, 9), new Color(0.1f, 0.2f, 0.3f, 0.4f) },
+                    new object[] { k.flag, k.letter, k.number, k.amount, k.text, k.mood, k.area, k.point, k.place, k.tint });
+                Assert.Same(go, k.go);
+                Assert.Same(clip, k.clip);
+                Assert.Equal(new[] { 3, 1, 2 }, k.numbers);
+                Assert.Equal(2, k.pair.count);
+                Assert.Equal("two", k.pair.label);
+                Assert.Equal(0, k.notSaved);
+                Assert.Contains("Log: ref created", scene.Log);
+
+                Assert.Equal(7, events[0].blocks.Count);
+                Assert.Contains(k.other, events[0].blocks);
+                Assert.IsType<Probe_plyBlock>(k.other);
+                Comment_plyBlock c = (Comment_plyBlock)k.next;
+                Assert.Same(k, c.prev);
+                Assert.Same(c, c.child.owner);
+                Assert.Equal("inside", ((Debug_plyBlock)c.child).val.ToString());
+                Assert.False(c.next.active);
+                Assert.True(k.active);
+                Assert.All(events[0].blocks, b => Assert.Same(events[0], b.owningEvent));
+                Assert.Equal(new[] { "On Start", "Hidden" }, events.ConvertAll(e => e.name));
+                Assert.False(events[1].active);
+
+                Assert.Equal(new[] { "plyBloxKit.plyEvent", "plyBloxKit.Tests.FieldKinds_plyBlock", "plyBloxKit.Tests.Probe_plyBlock", "plyBloxKit.Comment_plyBlock", "plyBloxKit.Debug_plyBlock", "plyBloxKit.String_Value" },
+                    copy.GetUsedTypes());
+            }
+        }
+
+        [Fact]
+        public void UnknownBlockAndEventTypesAreLoggedAndSkipped()
+        {
+            using (Scene scene = new Scene())
+            {
+                plyState state = Scene.State("Main", Scene.Event("Gone", new Mathf_Deg2Rad_plyBlock()), Scene.Event("On Start", new Probe_plyBlock { label = "kept" }, Say("after")));
+                Saved(state.data, "eventTypes")[0] = "Removed.Event";
+                Saved(state.data, "blockTypes")[2] = "Removed.Block";
+
+                plyBlox blox = scene.Run(scene.Blox("Old", state), 2);
+
+                Assert.Contains("Error: The Event Type could not be found: Removed.Event", scene.Log);
+                Assert.Contains("Error: The Block Type could not be found: Removed.Block. It was used in Blox on: Old (UnityEngine.GameObject)", scene.Log);
+                plyEvent start = Assert.Single(blox.CurrentState.Events(blox));
+                Assert.Equal("On Start", start.name);
+                Assert.Null(start.firstBlock.next);
+                Assert.Contains("Log: kept ran in Old", scene.Log);
+                Assert.False(scene.Logged("Degrees field should be set."));
+            }
+        }
+
+        [Fact]
+        public void BlockChainsFollowTheErrorBreakActiveAndValidRules()
+        {
+            using (Scene scene = new Scene())
+            {
+                Debug_plyBlock skipped = Say("skipped");
+                skipped.active = false;
+                plyEvent start = Scene.Event("On Start", Say("one"), new AudioSource_Mute_plyBlock(), skipped, new AudioSource_SetLoop_plyBlock(),
+                    Scene.Children(new Comment_plyBlock(), Say("inside"), new List_Len_plyBlock { name = new String_Value { value = "none" } }, Say("after error")),
+                    Say("two"), new BreakLoop_plyBlock(), Say("after break"));
+                plyEvent other = Scene.Event("Other", new Mathf_Deg2Rad_plyBlock(), Say("blocked"));
+                plyBlox blox = scene.Run(scene.Blox("Flow", Scene.State("Main", start, other)), 2);
+                blox.RunEvent("Other");
+
+                Assert.Equal(new[] { "one", "inside", "two" }, scene.Log.FindAll(l => l.StartsWith("Log: ")).ConvertAll(l => l.Substring(5)));
+                Assert.Contains("Error: [Math/MathF/Deg2Rad] in [Flow/Main/Other]: Degrees field should be set.", scene.Log);
+                Assert.Contains("Error: [Audio/Audio/(un)Mute] in [Flow/Main/On Start]: Target is invalid.", scene.Log);
+                Assert.Contains("Error: [Common/List/List Length] in [Flow/Main/On Start]: The List could not be found.", scene.Log);
+                Assert.False(Scene.Block<List_Len_plyBlock>(blox).blockIsValid);
+                Assert.False(Scene.Block<AudioSource_Mute_plyBlock>(blox).blockIsValid);
+            }
+        }
+
+        [Fact]
+        public void IsValidFollowAcceptsOnlyTheListedTypes()
+        {
+            plyBlockAttribute attr = new plyBlockAttribute("Common", "Misc", "Any", BlockType.Action);
+            Assert.True(attr.IsValidFollow(typeof(Debug_plyBlock)));
+            attr.FollowOnly = new[] { typeof(Comment_plyBlock) };
+            Assert.True(attr.IsValidFollow(typeof(Comment_plyBlock)));
+            Assert.False(attr.IsValidFollow(typeof(Debug_plyBlock)));
+            Assert.False(attr.IsValidFollow(null));
+            attr.FollowOnly = new System.Type[0];
+            Assert.False(attr.IsValidFollow(typeof(Comment_plyBlock)));
+        }
+    }
+}
