@@ -50,7 +50,7 @@ namespace UnityEngine
                 if (b.started || !IsRunning(b)) continue;
                 b.started = true;
                 IEnumerator routine = Send(b, "Start") as IEnumerator;
-                if (routine != null && routine.MoveNext()) coroutines.Add(new Coroutine { owner = b, routine = routine, resumeFrame = frame + 1 });
+                if (routine != null && Step(routine)) coroutines.Add(new Coroutine { owner = b, routine = routine, resumeFrame = frame + 1 });
             }
             Send(running, "FixedUpdate");
             Send(running, "Update");
@@ -58,13 +58,27 @@ namespace UnityEngine
             {
                 if (co.resumeFrame > frame) continue;
                 co.resumeFrame = frame + 1;
-                if (!co.routine.MoveNext()) coroutines.Remove(co);
+                if (!Step(co.routine)) coroutines.Remove(co);
             }
             Send(running, "LateUpdate");
             for (PendingDestroy d = destroys.Find(Due); d != null; d = destroys.Find(Due))
             {
                 destroys.Remove(d);
                 DestroyNow(d.target);
+            }
+        }
+
+        /// <summary>As in Unity, a coroutine that throws is logged and ends there.</summary>
+        static bool Step(IEnumerator routine)
+        {
+            try
+            {
+                return routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e.ToString());
+                return false;
             }
         }
 
