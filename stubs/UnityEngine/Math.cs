@@ -57,8 +57,6 @@ namespace UnityEngine
                 (float)(cy * cx * sz - sy * sx * cz),
                 (float)(cy * cx * cz + sy * sx * sz));
         }
-
-        public override string ToString() { return Format.Floats("({0}, {1}, {2}, {3})", x, y, z, w); }
     }
 
     public struct Color

@@ -140,7 +140,9 @@ namespace plyBloxKit.Tests
                     Scene.Children(new Comment_plyBlock(), Say("inside"), new List_Len_plyBlock { name = new String_Value { value = "none" } }, Say("after error")),
                     Say("two"), new BreakLoop_plyBlock(), Say("after break"));
                 plyEvent other = Scene.Event("Other", new Mathf_Deg2Rad_plyBlock(), Say("blocked"));
-                plyBlox blox = scene.Run(scene.Blox("Flow", Scene.State("Main", start, other)), 2);
+                plyEvent off = Scene.Event("On Start", Say("inactive event"));
+                off.active = false;
+                plyBlox blox = scene.Run(scene.Blox("Flow", Scene.State("Main", start, other, off)), 2);
                 blox.RunEvent("Other");
 
                 Assert.Equal(new[] { "one", "inside", "two" }, scene.Log.FindAll(l => l.StartsWith("Log: ")).ConvertAll(l => l.Substring(5)));

@@ -29,6 +29,20 @@ namespace plyBloxKit.Tests
         }
     }
 
+    /// <summary>
+    /// An event type and its handler of the test's own, as a game adds them: the handler fires its
+    /// events when tapped.
+    /// </summary>
+    public class Tapped_plyEvent : plyEvent
+    {
+        public override System.Type HandlerType() { return typeof(TapHandler); }
+    }
+
+    public class TapHandler : plyEventHandler
+    {
+        public void Tap() { foreach (plyEvent e in events) e.Run(); }
+    }
+
     public class BloxTests
     {
         static Probe_plyBlock Probe(string label, string goTo = "")
@@ -151,6 +165,30 @@ namespace plyBloxKit.Tests
                 Assert.Equal("Second", blox.CurrentState.name);
                 scene.Frames(1);
                 Assert.Contains("Log: second ran in Walker", scene.Log);
+            }
+        }
+
+        [Fact]
+        public void HandlerEventsGoToTheirHandlerWhileTheirStateIsCurrent()
+        {
+            using (Scene scene = new Scene())
+            {
+                plyEvent tapped = new Tapped_plyEvent { name = "Tapped", uniqueIdent = "Tapped", firstBlock = Probe("tapped") };
+                tapped.blocks.Add(tapped.firstBlock);
+                plyBlox blox = scene.Run(scene.Blox("Button", Scene.State("Up", tapped), Scene.State("Down")), 0);
+                TapHandler handler = blox.gameObject.GetComponent<TapHandler>();
+
+                Assert.True(handler.enabled);
+                handler.Tap();
+                Assert.Contains("Log: tapped ran in Button", scene.Log);
+                blox.SetState("Down");
+                Assert.False(handler.enabled);
+                handler.Tap();
+                Assert.Equal(1, Count(scene, "Log: tapped ran in Button"));
+                blox.SetState("Up");
+                Assert.Same(handler, blox.gameObject.GetComponent<TapHandler>());
+                handler.Tap();
+                Assert.Equal(2, Count(scene, "Log: tapped ran in Button"));
             }
         }
 
