@@ -23,14 +23,10 @@ namespace plyBloxKit
         }
 
         /// <summary>
-        /// The loaded events, loading them for the blox first if that was not done yet.
+        /// The events loaded by Deserialize.
         /// </summary>
         public List<plyEvent> Events(plyBlox blox)
         {
-            if (events == null)
-            {
-                Deserialize(blox, true);
-            }
             return events;
         }
 

@@ -171,8 +171,6 @@ namespace UnityEngine
 
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { return Get<float>(id); }
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-        public void SetFloat(int id, float value) { parameters[id] = value; }
         public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value, dampTime, deltaTime); }
 
         /// <summary>Moves the parameter one frame's share of the way: deltaTime over dampTime.</summary>
