@@ -547,6 +547,7 @@ namespace plyBloxKit {
                 int arrpos = 0;
                 for (int a = nfo.idx; a < nfo.idx + nfo.size; a++, arrpos++) {
                     object objVal = this.DeserializeTypeData(this.arrayData[a], _loadedBlocks);
+                    if (t.IsEnum && objVal != null) objVal = Enum.ToObject(t, objVal);
                     // Elements that fail to convert come back as null, which SetValue stores as
                     // the default for value-type elements.
                     array.SetValue(objVal, arrpos);

@@ -33,6 +33,7 @@ namespace plyBloxKit.Tests
         [plyBlockField("owner object")] public GameObject go;
         [plyBlockField("clip")] public AnimationClip clip;
         [plyBlockField("numbers")] public int[] numbers;
+        [plyBlockField("moods")] public Mood[] moods;
         [plyBlockField("pair")] public Pair pair;
         public int notSaved;
     }
@@ -62,7 +63,7 @@ namespace plyBloxKit.Tests
                     flag = true, letter = 'x', number = -7, amount = 2.5f, text = "hi", mood = Mood.Angry,
                     area = new Rect(1, 2, 3, 4), point = new Vector2(5, 6), place = new Vector3(7, 8, 9),
                     tint = new Color(0.1f, 0.2f, 0.3f, 0.4f), other = referenced, go = go, clip = clip,
-                    numbers = new[] { 3, 1, 2 }, pair = new Pair { count = 2, label = "two" }, notSaved = 9
+                    numbers = new[] { 3, 1, 2 }, moods = new[] { Mood.Angry, Mood.Calm }, pair = new Pair { count = 2, label = "two" }, notSaved = 9
                 };
                 Debug_plyBlock inside = Say("inside");
                 Comment_plyBlock container = Scene.Children(new Comment_plyBlock(), inside);
@@ -85,6 +86,7 @@ namespace plyBloxKit.Tests
                 Assert.Same(go, k.go);
                 Assert.Same(clip, k.clip);
                 Assert.Equal(new[] { 3, 1, 2 }, k.numbers);
+                Assert.Equal(new[] { Mood.Angry, Mood.Calm }, k.moods);
                 Assert.Equal(2, k.pair.count);
                 Assert.Equal("two", k.pair.label);
                 Assert.Equal(0, k.notSaved);
