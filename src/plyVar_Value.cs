@@ -24,6 +24,18 @@ public class plyVar_Value : plyValue_Block
 		Run (BlockReturn.OK);
 		return value;
 	}
+	public override BlockReturn Run(BlockReturn param)
+	{
+		// Hand on the variable that the plyVar names: local, else temp, else global. Where none
+		// is defined, the block keeps its own plyVar.
+		if (value != null)
+		{
+			plyVar named = owningBlox.GetLocalVariable(value.name) ?? owningEvent.GetTempVariable(value.name) ?? owningBlox.GetGlobalVariable(value.name);
+			if (named != null) value = named;
+		}
+		return BlockReturn.OK;
+	}
+
 	public override object RunAndGetValue()
 	{
 		if (!blockIsValid)

@@ -55,13 +55,6 @@ namespace plyBloxKit.Tests
             return scene.Log.FindAll(l => l == line).Count;
         }
 
-        static plyVar Var(string name, object value, bool persist = false)
-        {
-            plyVar v = new plyVar { name = name, persist = persist };
-            v.SetValue(value);
-            return v;
-        }
-
         [Fact]
         public void RunsEachEventWhenTheEngineCallsTheBlox()
         {
@@ -227,7 +220,7 @@ namespace plyBloxKit.Tests
             using (Scene scene = new Scene())
             {
                 plyBlox blox = scene.Blox("Hero", Scene.State("Main"));
-                blox.vars.Add(Var("hp", 5, true));
+                blox.vars.Add(Scene.Var("hp", 5, true));
                 scene.Run(blox, 0);
 
                 Assert.True(blox.LocalVariableDefined("hp"));
@@ -257,7 +250,7 @@ namespace plyBloxKit.Tests
                 Object.Destroy(plyBloxGlobal.GetInstance(null).gameObject);
                 scene.Frames(1);
                 GameObject prefab = scene.Object("Globals", typeof(plyBloxGlobal));
-                prefab.GetComponent<plyBloxGlobal>().vars.Add(Var("score", 3, true));
+                prefab.GetComponent<plyBloxGlobal>().vars.Add(Scene.Var("score", 3, true));
                 plyBlox blox = scene.Blox("Hero", Scene.State("Main"));
                 blox.plyBloxGlobalPrefab = prefab;
                 scene.Run(blox, 0);
@@ -286,8 +279,8 @@ namespace plyBloxKit.Tests
         public void AVariableListEncodesAndDecodesKeepingTheLastOfARepeatedName()
         {
             List<plyVar> vars = new List<plyVar>();
-            for (int i = 0; i < EightKinds.Length; i++) vars.Add(Var("v" + i, EightKinds[i], i != 3));
-            vars.Add(Var("v0", false, true));
+            for (int i = 0; i < EightKinds.Length; i++) vars.Add(Scene.Var("v" + i, EightKinds[i], i != 3));
+            vars.Add(Scene.Var("v0", false, true));
 
             List<plyVar> decoded = plyBlox.DecodeVariables(plyBlox.EncodeVariables(vars, false));
 
@@ -330,7 +323,7 @@ namespace plyBloxKit.Tests
             using (Scene scene = new Scene())
             {
                 plyBlox original = scene.Blox("Original", Scene.State("Main", Scene.Event("On Start", Probe("copied"))));
-                original.vars.Add(Var("hp", 5));
+                original.vars.Add(Scene.Var("hp", 5));
                 plyBlox copy = scene.Blox("Copy");
 
                 original.CopyTo(copy);

@@ -88,10 +88,9 @@ namespace plyBloxKit.Tests
             using (Scene scene = new Scene())
             {
                 plyBlox other = scene.Blox("Other");
-                plyVar saveIn = new plyVar { name = "bagRef" };
                 plyBlox blox = scene.Blox("Lists", Scene.State("Main",
                     Scene.Event("On Start",
-                        new List_Create_plyBlock { name = Text("bag"), saveIn = new plyVar_Value { value = saveIn } },
+                        new List_Create_plyBlock { name = Text("bag"), saveIn = new plyVar_Value { value = new plyVar { name = "bagRef" } } },
                         new List_AddVal_plyBlock { name = Text("bag"), val = new Int_Value { value = 3 } },
                         new List_AddVal_plyBlock { name = Text("bag"), val = Text("two") },
                         new List_AddVal_plyBlock { name = Text("loot"), val = new Vector2_Value { value = new Vector2(1, 2) }, target = new plyBlox_Value { value = other } }),
@@ -102,13 +101,14 @@ namespace plyBloxKit.Tests
                         new List_Len_plyBlock { name = Text("loot"), target = new plyBlox_Value { value = other } }),
                     Scene.Event("BadIndex", new List_GetVal_plyBlock { name = Text("bag"), idx = new Int_Value { value = 5 } }),
                     Scene.Event("NoList", new List_Len_plyBlock { name = Text("nothing") })));
+                blox.SetGlobalVarValue("bagRef", 0);
                 scene.Run(blox, 2);
                 blox.RunEvent("Read");
 
                 List<object> bag = blox.GetList("bag");
                 Assert.Equal(new object[] { 3, "two" }, bag);
                 Assert.Equal(new object[] { new Vector2(1, 2) }, other.GetList("loot"));
-                Assert.Same(bag, Scene.Block<plyVar_Value>(blox).RunAndGetValue());
+                Assert.Same(bag, blox.GetGlobalVarValue("bagRef"));
                 Assert.Same(bag, Scene.Block<List_Get_plyBlock>(blox).RunAndGetValue());
                 Assert.Equal("two", Scene.Block<List_GetVal_plyBlock>(blox, 0).RunAndGetValue());
                 Assert.Equal(2, Scene.Block<List_Len_plyBlock>(blox, 0).RunAndGetInt());

@@ -61,9 +61,8 @@ namespace plyBloxKit.Tests
                         Show(Get("CharacterController"))),
                     Scene.Event("On Start", new DestroyObject_plyBlock { target = new UnityObject_Value() }),
                     Scene.Event("Look", Show(Get("AudioSource", Who(), silent: true)), Show(Get("AudioSource", Who())))));
-                plyVar who = new plyVar { name = "who" };
-                who.SetValue(hero);
-                blox.vars.Add(who);
+                blox.vars.Add(Scene.Var("who", hero));
+                blox.vars.Add(Scene.Var("placed", 0));
                 scene.Run(blox, 2);
 
                 // Destroy: at the end of this frame, or once the delay's frames have passed.
@@ -81,8 +80,10 @@ namespace plyBloxKit.Tests
                 Assert.Null(Scene.Block<FindObjectByName_plyBlock>(blox, 1).value);
                 Assert.True(scene.Logged("Warning: [Object/Object/Find By Name] in [Hero/Main/On Start]: The object named [Nobody]"));
 
+                // "and set": a variable defined nowhere stays the block's own; a local takes the clone.
                 GameObject plain = (GameObject)Scene.Block<plyVar_Value>(blox, 0).value.objValue;
-                GameObject placed = (GameObject)Scene.Block<plyVar_Value>(blox, 1).value.objValue;
+                Assert.False(blox.LocalVariableDefined("plain") || blox.GlobalVariableDefined("plain"));
+                GameObject placed = (GameObject)blox.GetLocalVarValue("placed");
                 Assert.Equal("Proto(Clone)", plain.name);
                 Assert.Equal(new Vector3(5f, 0f, 0f), plain.transform.position);
                 Assert.Equal(Quaternion.identity, plain.transform.rotation);

@@ -77,6 +77,13 @@ namespace plyBloxKit.Tests
             return blox;
         }
 
+        public static plyVar Var(string name, object value, bool persist = false)
+        {
+            plyVar v = new plyVar { name = name, persist = persist };
+            v.SetValue(value);
+            return v;
+        }
+
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++) Engine.StepFrame();
