@@ -3,6 +3,7 @@ using System.Reflection;
 using plyBloxKit;
 using UnityEngine;
 using Xunit;
+using static plyBloxKit.Tests.Scene;
 
 namespace plyBloxKit.Tests
 {
@@ -40,11 +41,6 @@ namespace plyBloxKit.Tests
 
     public class BloxDataTests
     {
-        static Debug_plyBlock Say(string text)
-        {
-            return new Debug_plyBlock { val = new String_Value { value = text } };
-        }
-
         static List<string> Saved(plyBloxData data, string list)
         {
             return (List<string>)typeof(plyBloxData).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
@@ -66,12 +62,12 @@ namespace plyBloxKit.Tests
                     numbers = new[] { 3, 1, 2 }, moods = new[] { Mood.Angry, Mood.Calm }, pair = new Pair { count = 2, label = "two" }, notSaved = 9
                 };
                 Debug_plyBlock inside = Say("inside");
-                Comment_plyBlock container = Scene.Children(new Comment_plyBlock(), inside);
+                Comment_plyBlock container = Editor.Children(new Comment_plyBlock(), inside);
                 Debug_plyBlock off = Say("off");
                 off.active = false;
-                plyEvent hidden = Scene.Event("Hidden", Say("hidden"));
+                plyEvent hidden = Editor.Event("Hidden", Say("hidden"));
                 hidden.active = false;
-                plyState state = Scene.State("Main", Scene.Event("On Start", kinds, container, off), hidden);
+                plyState state = Editor.State("Main", Editor.Event("On Start", kinds, container, off), hidden);
 
                 plyBloxData copy = state.data.Copy();
                 state.data.Cleanup();
@@ -115,7 +111,7 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyState state = Scene.State("Main", Scene.Event("Gone", new Mathf_Deg2Rad_plyBlock()), Scene.Event("On Start", new Probe_plyBlock { label = "kept" }, Say("after")));
+                plyState state = Editor.State("Main", Editor.Event("Gone", new Mathf_Deg2Rad_plyBlock()), Editor.Event("On Start", new Probe_plyBlock { label = "kept" }, Say("after")));
                 Saved(state.data, "eventTypes")[0] = "Removed.Event";
                 Saved(state.data, "blockTypes")[2] = "Removed.Block";
 
@@ -138,13 +134,13 @@ namespace plyBloxKit.Tests
             {
                 Debug_plyBlock skipped = Say("skipped");
                 skipped.active = false;
-                plyEvent start = Scene.Event("On Start", Say("one"), new AudioSource_Mute_plyBlock(), skipped, new AudioSource_SetLoop_plyBlock(),
-                    Scene.Children(new Comment_plyBlock(), Say("inside"), new List_Len_plyBlock { name = new String_Value { value = "none" } }, Say("after error")),
+                plyEvent start = Editor.Event("On Start", Say("one"), new AudioSource_Mute_plyBlock(), skipped, new AudioSource_SetLoop_plyBlock(),
+                    Editor.Children(new Comment_plyBlock(), Say("inside"), new List_Len_plyBlock { name = Text("none") }, Say("after error")),
                     Say("two"), new BreakLoop_plyBlock(), Say("after break"));
-                plyEvent other = Scene.Event("Other", new Mathf_Deg2Rad_plyBlock(), Say("blocked"));
-                plyEvent off = Scene.Event("On Start", Say("inactive event"));
+                plyEvent other = Editor.Event("Other", new Mathf_Deg2Rad_plyBlock(), Say("blocked"));
+                plyEvent off = Editor.Event("On Start", Say("inactive event"));
                 off.active = false;
-                plyBlox blox = scene.Run(scene.Blox("Flow", Scene.State("Main", start, other, off)), 2);
+                plyBlox blox = scene.Run(scene.Blox("Flow", Editor.State("Main", start, other, off)), 2);
                 blox.RunEvent("Other");
 
                 Assert.Equal(new[] { "one", "inside", "two" }, scene.Log.FindAll(l => l.StartsWith("Log: ")).ConvertAll(l => l.Substring(5)));

@@ -60,11 +60,11 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyBlox blox = scene.Blox("Hero", Scene.State("Main",
-                    Scene.Event("On Start", Probe("start")), Scene.Event("On Update", Probe("update")),
-                    Scene.Event("On LateUpdate", Probe("late")), Scene.Event("On FixedUpdate", Probe("fixed")),
-                    Scene.Event("On Enable", Probe("enable")), Scene.Event("On Disable", Probe("disable")),
-                    Scene.Event("On Destroy", Probe("destroy"))));
+                plyBlox blox = scene.Blox("Hero", Editor.State("Main",
+                    Editor.Event("On Start", Probe("start")), Editor.Event("On Update", Probe("update")),
+                    Editor.Event("On LateUpdate", Probe("late")), Editor.Event("On FixedUpdate", Probe("fixed")),
+                    Editor.Event("On Enable", Probe("enable")), Editor.Event("On Disable", Probe("disable")),
+                    Editor.Event("On Destroy", Probe("destroy"))));
 
                 scene.Run(blox, 0);
                 Assert.Equal("Main", blox.CurrentState.name);
@@ -112,10 +112,10 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyState idle = Scene.State("Idle", Scene.Event("On State Enter", Probe("enter idle")),
-                    Scene.Event("On State Exit", Probe("exit idle")));
-                plyState alert = Scene.State("Alert", Scene.Event("On State Enter", Probe("enter alert")),
-                    Scene.Event("On State Exit", Probe("exit alert")));
+                plyState idle = Editor.State("Idle", Editor.Event("On State Enter", Probe("enter idle")),
+                    Editor.Event("On State Exit", Probe("exit idle")));
+                plyState alert = Editor.State("Alert", Editor.Event("On State Enter", Probe("enter alert")),
+                    Editor.Event("On State Exit", Probe("exit alert")));
                 plyBlox blox = scene.Run(scene.Blox("Guard", idle, alert), 3);
                 Assert.Contains("Log: enter idle ran in Guard", scene.Log);
 
@@ -139,7 +139,7 @@ namespace plyBloxKit.Tests
 
                 blox.SetState("Nowhere");
                 Assert.Contains("Error: Failed to set the state named: Nowhere", scene.Log);
-                Assert.False(blox.SetCurrentState(Scene.State("Idle")));
+                Assert.False(blox.SetCurrentState(Editor.State("Idle")));
                 Assert.Same(idle, blox.CurrentState);
             }
         }
@@ -149,9 +149,9 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyState first = Scene.State("First", Scene.Event("On Update", Probe("leave", "Second")),
-                    Scene.Event("On Update", Probe("after leave")));
-                plyBlox blox = scene.Run(scene.Blox("Walker", first, Scene.State("Second", Scene.Event("On Update", Probe("second")))), 3);
+                plyState first = Editor.State("First", Editor.Event("On Update", Probe("leave", "Second")),
+                    Editor.Event("On Update", Probe("after leave")));
+                plyBlox blox = scene.Run(scene.Blox("Walker", first, Editor.State("Second", Editor.Event("On Update", Probe("second")))), 3);
 
                 Assert.Contains("Log: leave ran in Walker", scene.Log);
                 Assert.DoesNotContain("Log: after leave ran in Walker", scene.Log);
@@ -168,7 +168,7 @@ namespace plyBloxKit.Tests
             {
                 plyEvent tapped = new Tapped_plyEvent { name = "Tapped", uniqueIdent = "Tapped", firstBlock = Probe("tapped") };
                 tapped.blocks.Add(tapped.firstBlock);
-                plyBlox blox = scene.Run(scene.Blox("Button", Scene.State("Up", tapped), Scene.State("Down")), 0);
+                plyBlox blox = scene.Run(scene.Blox("Button", Editor.State("Up", tapped), Editor.State("Down")), 0);
                 TapHandler handler = blox.gameObject.GetComponent<TapHandler>();
 
                 Assert.True(handler.enabled);
@@ -190,7 +190,7 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyBlox blox = scene.Run(scene.Blox("Target", Scene.State("Main", Scene.Event("Hit", Probe("hit")))), 2);
+                plyBlox blox = scene.Run(scene.Blox("Target", Editor.State("Main", Editor.Event("Hit", Probe("hit")))), 2);
 
                 blox.TriggerEvent("Hit");
                 blox.RunEvent("Hit");
@@ -219,7 +219,7 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyBlox blox = scene.Blox("Hero", Scene.State("Main"));
+                plyBlox blox = scene.Blox("Hero", Editor.State("Main"));
                 blox.vars.Add(Scene.Var("hp", 5, true));
                 scene.Run(blox, 0);
 
@@ -232,7 +232,7 @@ namespace plyBloxKit.Tests
                 Assert.False(blox.LocalVariableDefined(""));
                 Assert.Null(blox.GetLocalVarValue("missing"));
 
-                plyBlox other = scene.Run(scene.Blox("Other", Scene.State("Main")), 0);
+                plyBlox other = scene.Run(scene.Blox("Other", Editor.State("Main")), 0);
                 other.DecodeLocalVariables(blox.EncodeLocalVariables(false));
                 for (int i = 0; i < EightKinds.Length; i++) Assert.Equal(EightKinds[i], other.GetLocalVarValue("v" + i));
                 Assert.Equal(7, other.GetLocalVarValue("hp"));
@@ -251,7 +251,7 @@ namespace plyBloxKit.Tests
                 scene.Frames(1);
                 GameObject prefab = scene.Object("Globals", typeof(plyBloxGlobal));
                 prefab.GetComponent<plyBloxGlobal>().vars.Add(Scene.Var("score", 3, true));
-                plyBlox blox = scene.Blox("Hero", Scene.State("Main"));
+                plyBlox blox = scene.Blox("Hero", Editor.State("Main"));
                 blox.plyBloxGlobalPrefab = prefab;
                 scene.Run(blox, 0);
 
@@ -294,7 +294,7 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyBlox blox = scene.Run(scene.Blox("Bag", Scene.State("Main")), 0);
+                plyBlox blox = scene.Run(scene.Blox("Bag", Editor.State("Main")), 0);
 
                 List<object> items = blox.CreateList("items");
                 Assert.Same(items, blox.CreateList("items"));
@@ -322,7 +322,7 @@ namespace plyBloxKit.Tests
         {
             using (Scene scene = new Scene())
             {
-                plyBlox original = scene.Blox("Original", Scene.State("Main", Scene.Event("On Start", Probe("copied"))));
+                plyBlox original = scene.Blox("Original", Editor.State("Main", Editor.Event("On Start", Probe("copied"))));
                 original.vars.Add(Scene.Var("hp", 5));
                 plyBlox copy = scene.Blox("Copy");
 

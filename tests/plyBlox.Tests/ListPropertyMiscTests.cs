@@ -4,6 +4,7 @@ using plyBloxKit;
 using plyCommon;
 using UnityEngine;
 using Xunit;
+using static plyBloxKit.Tests.Scene;
 
 namespace plyBloxKit.Tests
 {
@@ -16,15 +17,6 @@ namespace plyBloxKit.Tests
         {
             public int Count { get; set; }
             public string Label { get; set; } = "";
-        }
-
-        static String_Value Text(string text) { return new String_Value { value = text }; }
-
-        static Debug_plyBlock Say(string text) { return new Debug_plyBlock { val = Text(text) }; }
-
-        static GetLocalVar_asSystemObject_plyBlock Local(string varName)
-        {
-            return new GetLocalVar_asSystemObject_plyBlock { varName = varName };
         }
 
         static GetObjPropertyValue GetProp(plyValue_Block target, string path, bool cache = false)
@@ -44,16 +36,16 @@ namespace plyBloxKit.Tests
             {
                 GameObject box = scene.Object("Box");
                 Crate first = new Crate(), second = new Crate();
-                plyBlox blox = scene.Blox("Props", Scene.State("Main",
-                    Scene.Event("Use",
+                plyBlox blox = scene.Blox("Props", Editor.State("Main",
+                    Editor.Event("Use",
                         SetProp(new GameObject_Value { value = box }, "Transform.position", new Vector3_Value { value = new Vector3(1, 2, 3) }),
                         SetProp(Local("crate"), "Count", new Float_Value { value = 4f }, true),
                         SetProp(Local("crate"), "Label", Text("fragile")),
                         GetProp(new GameObject_Value { value = box }, "Transform.position"),
                         GetProp(Local("crate"), "Label", true),
                         GetProp(Local("crate"), "Label")),
-                    Scene.Event("BadGet", GetProp(new GameObject_Value { value = box }, "Transform.nothing")),
-                    Scene.Event("BadSet", SetProp(Local("crate"), "Nothing.at.all", Text("x")))));
+                    Editor.Event("BadGet", GetProp(new GameObject_Value { value = box }, "Transform.nothing")),
+                    Editor.Event("BadSet", SetProp(Local("crate"), "Nothing.at.all", Text("x")))));
                 scene.Run(blox, 0);
                 blox.SetLocalVarValue("crate", first);
                 blox.RunEvent("Use");
@@ -88,19 +80,19 @@ namespace plyBloxKit.Tests
             using (Scene scene = new Scene())
             {
                 plyBlox other = scene.Blox("Other");
-                plyBlox blox = scene.Blox("Lists", Scene.State("Main",
-                    Scene.Event("On Start",
+                plyBlox blox = scene.Blox("Lists", Editor.State("Main",
+                    Editor.Event("On Start",
                         new List_Create_plyBlock { name = Text("bag"), saveIn = new plyVar_Value { value = new plyVar { name = "bagRef" } } },
                         new List_AddVal_plyBlock { name = Text("bag"), val = new Int_Value { value = 3 } },
                         new List_AddVal_plyBlock { name = Text("bag"), val = Text("two") },
                         new List_AddVal_plyBlock { name = Text("loot"), val = new Vector2_Value { value = new Vector2(1, 2) }, target = new plyBlox_Value { value = other } }),
-                    Scene.Event("Read",
+                    Editor.Event("Read",
                         new List_Get_plyBlock { name = Text("bag") },
                         new List_GetVal_plyBlock { name = Text("bag"), idx = new Int_Value { value = 1 } },
                         new List_Len_plyBlock { name = Text("bag") },
                         new List_Len_plyBlock { name = Text("loot"), target = new plyBlox_Value { value = other } }),
-                    Scene.Event("BadIndex", new List_GetVal_plyBlock { name = Text("bag"), idx = new Int_Value { value = 5 } }),
-                    Scene.Event("NoList", new List_Len_plyBlock { name = Text("nothing") })));
+                    Editor.Event("BadIndex", new List_GetVal_plyBlock { name = Text("bag"), idx = new Int_Value { value = 5 } }),
+                    Editor.Event("NoList", new List_Len_plyBlock { name = Text("nothing") })));
                 blox.SetGlobalVarValue("bagRef", 0);
                 scene.Run(blox, 2);
                 blox.RunEvent("Read");
@@ -139,17 +131,17 @@ namespace plyBloxKit.Tests
                 languages.languages.Add("Elvish");
                 try
                 {
-                    plyBlox blox = scene.Blox("Misc", Scene.State("Main",
-                        Scene.Event("On Start",
+                    plyBlox blox = scene.Blox("Misc", Editor.State("Main",
+                        Editor.Event("On Start",
                             new Comment2_plyBlock { text = "just a note" },
-                            Scene.Children(new Comment_plyBlock(), Say("inside"), new BreakLoop_plyBlock(), Say("after break")),
+                            Editor.Children(new Comment_plyBlock(), Say("inside"), new BreakLoop_plyBlock(), Say("after break")),
                             new Debug_plyBlock { label = "HP: ", val = new Int_Value { value = 5 } },
-                            new Debug_plyBlock { val = new Vector2_Value { value = new Vector2(1, 2) } },
+                            Show(new Vector2_Value { value = new Vector2(1, 2) }),
                             new Debug_plyBlock(),
                             new SetLang_plyBlock { lang = new LangNameData { name = "Elvish" } }),
-                        Scene.Event("Leave", Say("leaving"), new BreakLoop_plyBlock(), Say("never")),
-                        Scene.Event("Unknown", new SetLang_plyBlock { lang = new LangNameData { name = "Klingon" } }),
-                        Scene.Event("Angle", new Mathf_Deg2Rad_plyBlock { a = new Float_Value { value = 180f } })));
+                        Editor.Event("Leave", Say("leaving"), new BreakLoop_plyBlock(), Say("never")),
+                        Editor.Event("Unknown", new SetLang_plyBlock { lang = new LangNameData { name = "Klingon" } }),
+                        Editor.Event("Angle", new Mathf_Deg2Rad_plyBlock { a = new Float_Value { value = 180f } })));
                     scene.Run(blox, 2);
                     Assert.Equal(new[] { "Log: inside", "Log: HP: 5", "Log: (1.00, 2.00)", "Log: -null-" }, scene.Log);
                     Assert.Equal("Elvish", languages.activeLanguage);

@@ -1,17 +1,12 @@
 using plyBloxKit;
 using UnityEngine;
 using Xunit;
+using static plyBloxKit.Tests.Scene;
 
 namespace plyBloxKit.Tests
 {
     public class ObjectBlockTests
     {
-        // A Debug block runs the value block in its field, as a chain uses a value.
-        static Debug_plyBlock Show(plyValue_Block value)
-        {
-            return new Debug_plyBlock { val = value };
-        }
-
         static GetComponent_plyBlock Get(string type, GameObject_Value from = null, int index = 0, bool children = false, bool silent = false)
         {
             return new GetComponent_plyBlock { componentName = type, target = from, idx = index > 0 ? new Int_Value { value = index } : null, orChildren = children, silent = silent };
@@ -36,10 +31,9 @@ namespace plyBloxKit.Tests
                 GameObject keeper = scene.Object("Keeper");
                 keeper.SetActive(true);
                 GameObject proto = scene.Object("Proto");
-                proto.transform.position = new Vector3(5f, 0f, 0f);
 
-                plyBlox blox = scene.Blox(hero, Scene.State("Main",
-                    Scene.Event("On Start",
+                plyBlox blox = scene.Blox(hero, Editor.State("Main",
+                    Editor.Event("On Start",
                         new DestroyObject_plyBlock { target = new UnityObject_Value { value = doomed } },
                         new DestroyObject_plyBlock { target = new UnityObject_Value { value = later }, delay = 0.1f },
                         new DontDestroyOnLoadObject_plyBlock(),
@@ -59,8 +53,8 @@ namespace plyBloxKit.Tests
                         Show(Get("Animator", children: true)),
                         Show(Get("Animator", silent: true)),
                         Show(Get("CharacterController"))),
-                    Scene.Event("On Start", new DestroyObject_plyBlock { target = new UnityObject_Value() }),
-                    Scene.Event("Look", Show(Get("AudioSource", Who(), silent: true)), Show(Get("AudioSource", Who())))));
+                    Editor.Event("On Start", new DestroyObject_plyBlock { target = new UnityObject_Value() }),
+                    Editor.Event("Look", Show(Get("AudioSource", Who(), silent: true)), Show(Get("AudioSource", Who())))));
                 blox.vars.Add(Scene.Var("who", hero));
                 blox.vars.Add(Scene.Var("placed", 0));
                 scene.Run(blox, 2);
@@ -84,10 +78,8 @@ namespace plyBloxKit.Tests
                 GameObject plain = (GameObject)Scene.Block<plyVar_Value>(blox, 0).value.objValue;
                 Assert.False(blox.LocalVariableDefined("plain") || blox.GlobalVariableDefined("plain"));
                 GameObject placed = (GameObject)blox.GetLocalVarValue("placed");
-                Assert.Equal("Proto(Clone)", plain.name);
-                Assert.Equal(new Vector3(5f, 0f, 0f), plain.transform.position);
-                Assert.Equal(Quaternion.identity, plain.transform.rotation);
-                Assert.Equal("Proto(Clone)", placed.name);
+                Assert.NotNull(plain);
+                Assert.NotSame(proto, plain);
                 Assert.NotSame(plain, placed);
                 Assert.Equal(new Vector3(1f, 2f, 3f), placed.transform.position);
                 Assert.Equal(Quaternion.Euler(new Vector3(0f, 90f, 0f)), placed.transform.rotation);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using plyBloxKit;
-using plyCommon;
 using UnityEngine;
 using Xunit;
 
@@ -11,9 +9,9 @@ using Xunit;
 namespace plyBloxKit.Tests
 {
     /// <summary>
-    /// Does the editor's and Unity's part for a test: saves blocks into states with
-    /// plyBloxData.Serialize, puts the states on a plyBlox of an inactive GameObject, and steps
-    /// frames. It records what is logged and destroys what it made when disposed.
+    /// Does Unity's part for a test, beside the editor's save in example/Editor.cs: puts the states
+    /// on a plyBlox of an inactive GameObject and steps frames. It records what is logged and
+    /// destroys what it made when disposed.
     /// </summary>
     public sealed class Scene : IDisposable
     {
@@ -89,90 +87,14 @@ namespace plyBloxKit.Tests
             for (int i = 0; i < count; i++) Engine.StepFrame();
         }
 
-        /// <summary>
-        /// An event whose name and ident are the same, with the blocks chained in order.
-        /// </summary>
-        public static plyEvent Event(string name, params plyBlock[] chain)
-        {
-            plyEvent ev = new plyEvent();
-            ev.name = name;
-            ev.uniqueIdent = name;
-            ev.firstBlock = Link(chain, null);
-            foreach (plyBlock block in chain) Collect(ev.blocks, block);
-            return ev;
-        }
+        // A Debug block runs the value block in its field, as a chain uses a value.
+        public static Debug_plyBlock Show(plyValue_Block value) { return new Debug_plyBlock { val = value }; }
 
-        /// <summary>
-        /// Chains the blocks as the children of the container.
-        /// </summary>
-        public static T Children<T>(T container, params plyBlock[] children) where T : plyBlock
-        {
-            container.child = Link(children, container);
-            return container;
-        }
+        public static Debug_plyBlock Say(string text) { return Show(Text(text)); }
 
-        static plyBlock Link(plyBlock[] chain, plyBlock owner)
-        {
-            for (int i = 0; i < chain.Length; i++)
-            {
-                chain[i].owner = owner;
-                if (i > 0) chain[i].prev = chain[i - 1];
-                if (i + 1 < chain.Length) chain[i].next = chain[i + 1];
-            }
-            return chain.Length > 0 ? chain[0] : null;
-        }
+        public static String_Value Text(string text) { return new String_Value { value = text }; }
 
-        /// <summary>
-        /// The event's block list holds every block: the chain, children and the blocks in fields.
-        /// </summary>
-        static void Collect(List<plyBlock> blocks, plyBlock block)
-        {
-            if (block == null || blocks.Contains(block)) return;
-            blocks.Add(block);
-            for (plyBlock c = block.child; c != null; c = c.next) Collect(blocks, c);
-            foreach (FieldInfo f in Fields(block.GetType()).Keys)
-            {
-                object value = f.GetValue(block);
-                if (value is plyBlock) Collect(blocks, (plyBlock)value);
-                if (value is plyBlock[]) foreach (plyBlock b in (plyBlock[])value) Collect(blocks, b);
-            }
-        }
-
-        /// <summary>
-        /// Saves the events into a new state, handing in each block type's attribute data.
-        /// </summary>
-        public static plyState State(string name, params plyEvent[] events)
-        {
-            Dictionary<Type, plyBloxData.BlockTypeData> types = new Dictionary<Type, plyBloxData.BlockTypeData>();
-            foreach (plyEvent ev in events)
-            {
-                foreach (plyBlock block in ev.blocks)
-                {
-                    Type t = block.GetType();
-                    if (types.ContainsKey(t)) continue;
-                    plyBloxData.BlockTypeData data = new plyBloxData.BlockTypeData();
-                    data.type = t;
-                    data.nfo = t.GetCustomAttribute<plyBlockAttribute>(false);
-                    data.fields = Fields(t);
-                    types.Add(t, data);
-                }
-            }
-            plyState state = new plyState();
-            state.name = name;
-            state.data.Serialize(new List<plyEvent>(events), types);
-            return state;
-        }
-
-        static Dictionary<FieldInfo, plyBlockFieldAttribute> Fields(Type t)
-        {
-            Dictionary<FieldInfo, plyBlockFieldAttribute> fields = new Dictionary<FieldInfo, plyBlockFieldAttribute>();
-            foreach (FieldInfo f in plyReflectionUtil.GetPublicFields(t))
-            {
-                plyBlockFieldAttribute attr = f.GetCustomAttribute<plyBlockFieldAttribute>();
-                if (attr != null) fields.Add(f, attr);
-            }
-            return fields;
-        }
+        public static GetLocalVar_asSystemObject_plyBlock Local(string varName) { return new GetLocalVar_asSystemObject_plyBlock { varName = varName }; }
 
         /// <summary>
         /// The loaded block of that type in the blox's current state (the n-th one of the type).

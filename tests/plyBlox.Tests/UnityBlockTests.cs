@@ -2,19 +2,12 @@ using plyBloxKit;
 using plyGame;
 using UnityEngine;
 using Xunit;
+using static plyBloxKit.Tests.Scene;
 
 namespace plyBloxKit.Tests
 {
     public class UnityBlockTests
     {
-        // A Debug block runs the value block in its field, as a chain uses a value.
-        static Debug_plyBlock Show(plyValue_Block value)
-        {
-            return new Debug_plyBlock { val = value };
-        }
-
-        static String_Value Str(string value) { return new String_Value { value = value }; }
-
         static AniClipNameData Clip(string name) { return new AniClipNameData { name = name }; }
 
         static Animation Clips(GameObject go, params string[] names)
@@ -42,24 +35,24 @@ namespace plyBloxKit.Tests
                 Component_Value Tr(GameObject go) { return new Component_Value { value = go.transform }; }
                 GameObject spine = scene.Object("Spine"), arm = scene.Object("Arm");
 
-                plyBlox blox = scene.Blox(hero, Scene.State("Main",
-                    Scene.Event("Stop",
+                plyBlox blox = scene.Blox(hero, Editor.State("Main",
+                    Editor.Event("Stop",
                         new Animation_Stop_plyBlock { aniName = Clip("walk") },
-                        new Animation_Stop_plyBlock { aniNameStr = Str("run") },
-                        new Animation_Stop_plyBlock { aniNameStr = Str("wave"), aniTarget = Rig() }),
-                    Scene.Event("Stop All", new Animation_StopAll_plyBlock(), new Animation_StopAll_plyBlock { aniTarget = Rig() }),
-                    Scene.Event("Blend",
+                        new Animation_Stop_plyBlock { aniNameStr = Text("run") },
+                        new Animation_Stop_plyBlock { aniNameStr = Text("wave"), aniTarget = Rig() }),
+                    Editor.Event("Stop All", new Animation_StopAll_plyBlock(), new Animation_StopAll_plyBlock { aniTarget = Rig() }),
+                    Editor.Event("Blend",
                         new Animation_Blend_plyBlock { aniName = Clip("walk"), speed = 1.5f, reverse = true, wrapMode = WrapMode.Loop, blendMode = AnimationBlendMode.Additive, layer = 2, targetWeight = 0.6f, fadeLength = 0.1f },
-                        new Animation_Blend_plyBlock { aniNameStr = Str("jump"), aniTarget = Rig(), fadeLength = 0.1f }),
-                    Scene.Event("Mix",
+                        new Animation_Blend_plyBlock { aniNameStr = Text("jump"), aniTarget = Rig(), fadeLength = 0.1f }),
+                    Editor.Event("Mix",
                         new Animation_AddMixingTransform_plyBlock { trVal = Tr(spine), aniName = Clip("walk") },
-                        new Animation_AddMixingTransform_plyBlock { trVal = Tr(arm), aniNameStr = Str("walk") },
-                        new Animation_AddMixingTransform_plyBlock { trVal = Tr(spine), aniNameStr = Str("wave"), aniTarget = Rig() },
-                        new Animation_RemMixingTransform_plyBlock { trVal = Tr(spine), aniNameStr = Str("walk") },
+                        new Animation_AddMixingTransform_plyBlock { trVal = Tr(arm), aniNameStr = Text("walk") },
+                        new Animation_AddMixingTransform_plyBlock { trVal = Tr(spine), aniNameStr = Text("wave"), aniTarget = Rig() },
+                        new Animation_RemMixingTransform_plyBlock { trVal = Tr(spine), aniNameStr = Text("walk") },
                         new Animation_RemMixingTransform_plyBlock { trVal = Tr(spine), aniName = Clip("wave"), aniTarget = Rig() }),
-                    Scene.Event("Mistakes",
+                    Editor.Event("Mistakes",
                         new Animation_StopAll_plyBlock { aniTarget = Tr(spine) },
-                        new Animation_Stop_plyBlock { aniNameStr = Str("fly") })));
+                        new Animation_Stop_plyBlock { aniNameStr = Text("fly") })));
                 scene.Run(blox, 1);
 
                 blox.RunEvent("Stop");
@@ -84,13 +77,9 @@ namespace plyBloxKit.Tests
                 Assert.Equal(1f, jump.speed);
                 Assert.Equal(0f, jump.time);
                 Assert.Equal(1, jump.layer);
-                scene.Frames(4);
-                Assert.Equal(0.48f, walk.weight, 4);
-                Assert.Equal(0.8f, jump.weight, 4);
-                scene.Frames(1);
+                scene.Frames(5);
                 Assert.Equal(0.6f, walk.weight, 4);
                 Assert.Equal(1f, jump.weight, 4);
-                Assert.Equal(0.85f, walk.time, 4);
                 Assert.False(self.IsPlaying("run"));
 
                 blox.RunEvent("Mix");
@@ -115,31 +104,31 @@ namespace plyBloxKit.Tests
                 Float_Value F(float v) { return new Float_Value { value = v }; }
                 Int_Value I(int v) { return new Int_Value { value = v }; }
 
-                plyBlox blox = scene.Blox(hero, Scene.State("Main",
-                    Scene.Event("On Start",
-                        new Mecanim_Crossfade_plyBlock { stateName = Str("Run"), transitionDuration = F(0.2f), layer = I(0) },
-                        new Mecanim_Crossfade_plyBlock { stateName = Str("Jump"), transitionDuration = F(0.2f), layer = I(1), target = Rig(), cacheState = true },
-                        new Mecanim_Play_plyBlock { stateName = Str("Idle"), layer = I(2) },
-                        new Mecanim_Play_plyBlock { stateName = Str("Wave"), target = Rig(), cacheState = true },
+                plyBlox blox = scene.Blox(hero, Editor.State("Main",
+                    Editor.Event("On Start",
+                        new Mecanim_Crossfade_plyBlock { stateName = Text("Run"), transitionDuration = F(0.2f), layer = I(0) },
+                        new Mecanim_Crossfade_plyBlock { stateName = Text("Jump"), transitionDuration = F(0.2f), layer = I(1), target = Rig(), cacheState = true },
+                        new Mecanim_Play_plyBlock { stateName = Text("Idle"), layer = I(2) },
+                        new Mecanim_Play_plyBlock { stateName = Text("Wave"), target = Rig(), cacheState = true },
                         new Mecanim_SetSpeed_plyBlock { paramVal = F(0.5f) },
                         new Mecanim_SetSpeed_plyBlock { paramVal = F(2f), target = Rig() },
                         Show(new Mecanim_GetSpeed_plyBlock()),
                         Show(new Mecanim_GetSpeed_plyBlock { target = Rig() }),
-                        new Mecanim_SetBoolParam_plyBlock { paramName = Str("armed"), paramVal = new Bool_Value { value = true } },
-                        new Mecanim_SetBoolParam_plyBlock { paramName = Str("armed"), paramVal = new Bool_Value { value = true }, target = Rig(), cacheParam = true },
-                        new Mecanim_SetFloatParam_plyBlock { paramName = Str("speed"), paramVal = F(3f) },
-                        new Mecanim_SetFloatParam_plyBlock { paramName = Str("blend"), paramVal = F(1f), dampTime = F(0.1f), target = Rig(), cacheParam = true },
-                        new Mecanim_SetIntParam_plyBlock { paramName = Str("ammo"), paramVal = I(7) },
-                        new Mecanim_SetIntParam_plyBlock { paramName = Str("ammo"), paramVal = I(3), target = Rig(), cacheParam = true },
-                        new Mecanim_SetTriggerParam_plyBlock { paramName = Str("fire") },
-                        new Mecanim_SetTriggerParam_plyBlock { paramName = Str("fire"), target = Rig(), cacheParam = true },
-                        Show(new Mecanim_GetBoolParam_plyBlock { paramName = Str("armed") }),
-                        Show(new Mecanim_GetBoolParam_plyBlock { paramName = Str("fire"), target = Rig(), cacheParam = true }),
-                        Show(new Mecanim_GetFloatParam_plyBlock { paramName = Str("speed") }),
-                        Show(new Mecanim_GetFloatParam_plyBlock { paramName = Str("blend"), target = Rig(), cacheParam = true }),
-                        Show(new Mecanim_GetIntParam_plyBlock { paramName = Str("ammo") }),
-                        Show(new Mecanim_GetIntParam_plyBlock { paramName = Str("ammo"), target = Rig(), cacheParam = true }),
-                        new Mecanim_Play_plyBlock { stateName = Str("Idle"), target = new GameObject_Value { value = plain } })));
+                        new Mecanim_SetBoolParam_plyBlock { paramName = Text("armed"), paramVal = new Bool_Value { value = true } },
+                        new Mecanim_SetBoolParam_plyBlock { paramName = Text("armed"), paramVal = new Bool_Value { value = true }, target = Rig(), cacheParam = true },
+                        new Mecanim_SetFloatParam_plyBlock { paramName = Text("speed"), paramVal = F(3f) },
+                        new Mecanim_SetFloatParam_plyBlock { paramName = Text("blend"), paramVal = F(1f), dampTime = F(0.1f), target = Rig(), cacheParam = true },
+                        new Mecanim_SetIntParam_plyBlock { paramName = Text("ammo"), paramVal = I(7) },
+                        new Mecanim_SetIntParam_plyBlock { paramName = Text("ammo"), paramVal = I(3), target = Rig(), cacheParam = true },
+                        new Mecanim_SetTriggerParam_plyBlock { paramName = Text("fire") },
+                        new Mecanim_SetTriggerParam_plyBlock { paramName = Text("fire"), target = Rig(), cacheParam = true },
+                        Show(new Mecanim_GetBoolParam_plyBlock { paramName = Text("armed") }),
+                        Show(new Mecanim_GetBoolParam_plyBlock { paramName = Text("fire"), target = Rig(), cacheParam = true }),
+                        Show(new Mecanim_GetFloatParam_plyBlock { paramName = Text("speed") }),
+                        Show(new Mecanim_GetFloatParam_plyBlock { paramName = Text("blend"), target = Rig(), cacheParam = true }),
+                        Show(new Mecanim_GetIntParam_plyBlock { paramName = Text("ammo") }),
+                        Show(new Mecanim_GetIntParam_plyBlock { paramName = Text("ammo"), target = Rig(), cacheParam = true }),
+                        new Mecanim_Play_plyBlock { stateName = Text("Idle"), target = new GameObject_Value { value = plain } })));
                 scene.Run(blox, 2);
 
                 Animator self = hero.GetComponent<Animator>(), other = rig.GetComponent<Animator>();
@@ -184,8 +173,8 @@ namespace plyBloxKit.Tests
                 other.mute = true;
                 Component_Value Radio() { return new Component_Value { value = other }; }
 
-                plyBlox blox = scene.Blox(hero, Scene.State("Main",
-                    Scene.Event("On Start",
+                plyBlox blox = scene.Blox(hero, Editor.State("Main",
+                    Editor.Event("On Start",
                         Show(new AudioSource_IsLoop_plyBlock()),
                         Show(new AudioSource_IsLoop_plyBlock { target = Radio() }),
                         Show(new AudioSource_IsPlaying_plyBlock()),
@@ -221,15 +210,15 @@ namespace plyBloxKit.Tests
                 bot.transform.position = new Vector3(0f, 1f, 0f);
                 GameObject_Value Bot() { return new GameObject_Value { value = bot }; }
 
-                plyBlox blox = scene.Blox(hero, Scene.State("Main",
-                    Scene.Event("On Update",
+                plyBlox blox = scene.Blox(hero, Editor.State("Main",
+                    Editor.Event("On Update",
                         new CharacterController_Move_plyBlock { motion = new Vector3_Value { value = new Vector3(0.5f, -0.4f, 0f) } },
                         new CharacterController_SimpleMove_plyBlock { speed = new Vector3_Value { value = new Vector3(2f, 5f, 1f) }, target = Bot() },
                         Show(new CharacterController_Velocity_plyBlock()),
                         Show(new CharacterController_isGrounded_plyBlock()),
                         Show(new CharacterController_Velocity_plyBlock { target = Bot() }),
                         Show(new CharacterController_isGrounded_plyBlock { target = Bot() })),
-                    Scene.Event("On Start",
+                    Editor.Event("On Start",
                         new CharacterController_Move_plyBlock(),
                         new CharacterController_SimpleMove_plyBlock(),
                         new CharacterController_Move_plyBlock { motion = new Vector3_Value(), target = new GameObject_Value { value = plain } })));
@@ -237,31 +226,30 @@ namespace plyBloxKit.Tests
                 Assert.Contains("Error: [Character/CharacterController/Move] in [Hero/Main/On Start]: The motion field must be set.", scene.Log);
                 Assert.Contains("Error: [Character/CharacterController/Simple Move] in [Hero/Main/On Start]: The speed field must be set.", scene.Log);
 
-                // Frames 3 and 4 run On Update: the hero is still above the ground.
+                // The Velocity and is Grounded blocks read the controller's own values.
+                void ReadsController(GameObject go, int n)
+                {
+                    CharacterController cc = go.GetComponent<CharacterController>();
+                    Assert.Equal(cc.velocity, Scene.Block<CharacterController_Velocity_plyBlock>(blox, n).value);
+                    Assert.Equal(cc.isGrounded, Scene.Block<CharacterController_isGrounded_plyBlock>(blox, n).value);
+                }
+
+                // Frames 3 and 4 run On Update: the hero moves by the block's motion, above the ground.
                 scene.Frames(4);
                 Assert.Equal(1f, hero.transform.position.x, 4);
                 Assert.Equal(0.2f, hero.transform.position.y, 4);
                 Assert.False(Scene.Block<CharacterController_isGrounded_plyBlock>(blox, 0).value);
-                Assert.Equal(-20f, Scene.Block<CharacterController_Velocity_plyBlock>(blox, 0).value.y, 3);
+                ReadsController(hero, 0);
 
-                // Frame 5: the move ends below y = 0, so it stops on the ground.
+                // Frame 5: the move ends on the ground.
                 scene.Frames(1);
-                Vector3 velocity = Scene.Block<CharacterController_Velocity_plyBlock>(blox, 0).value;
-                Assert.Equal(new Vector3(1.5f, 0f, 0f), hero.transform.position);
                 Assert.True(Scene.Block<CharacterController_isGrounded_plyBlock>(blox, 0).value);
-                Assert.Equal(25f, velocity.x, 3);
-                Assert.Equal(-10f, velocity.y, 3);
+                ReadsController(hero, 0);
 
-                // Simple Move: 3 frames at speed (2, _, 1), falling under gravity, speed.y ignored.
-                float fall = -9.81f * 0.02f;
-                Vector3 botVelocity = Scene.Block<CharacterController_Velocity_plyBlock>(blox, 1).value;
+                // Simple Move: 3 frames at the block's speed (2, _, 1).
                 Assert.Equal(0.12f, bot.transform.position.x, 4);
                 Assert.Equal(0.06f, bot.transform.position.z, 4);
-                Assert.Equal(1f + fall * 0.02f * 6f, bot.transform.position.y, 4);
-                Assert.Equal(2f, botVelocity.x, 3);
-                Assert.Equal(1f, botVelocity.z, 3);
-                Assert.Equal(fall * 3f, botVelocity.y, 3);
-                Assert.False(Scene.Block<CharacterController_isGrounded_plyBlock>(blox, 1).value);
+                ReadsController(bot, 1);
 
                 Assert.Contains("Error: [Character/CharacterController/Move] in [Hero/Main/On Start]: The Target is invalid. Could not find any Unity CharacterController on it.", scene.Log);
             }

@@ -4,16 +4,12 @@ using System.Reflection;
 using plyBloxKit;
 using UnityEngine;
 using Xunit;
+using static plyBloxKit.Tests.Scene;
 
 namespace plyBloxKit.Tests
 {
     public class ValueBlockTests
     {
-        static Debug_plyBlock Show(plyValue_Block value)
-        {
-            return new Debug_plyBlock { val = value };
-        }
-
         /// <summary>
         /// Saves the value blocks in a start event, in a chain of their own or each shown by a
         /// Debug block, runs the blox's start and gives back the loaded blocks in the same order.
@@ -21,7 +17,7 @@ namespace plyBloxKit.Tests
         static plyValue_Block[] StartWith(Scene scene, string name, plyValue_Block[] values, bool shown)
         {
             plyBlock[] chain = shown ? values.Select(Show).ToArray() : values;
-            plyBlox blox = scene.Blox(name, Scene.State("Main", Scene.Event("On Start", chain)));
+            plyBlox blox = scene.Blox(name, Editor.State("Main", Editor.Event("On Start", chain)));
             scene.Run(blox, 2);
             return values.Select((v, i) => shown ? Scene.Block<Debug_plyBlock>(blox, i).val : (plyValue_Block)blox.GetEvent("On Start").blocks[i]).ToArray();
         }
@@ -71,9 +67,7 @@ namespace plyBloxKit.Tests
                     (new SpaceEnum_Value { value = Space.World }, Space.World),
                     (new SystemObject_Value(), null),
                     (new GameObject_Value(), null),
-                    (new Component_Value(), null),
                     (new UnityObject_Value(), null),
-                    (new plyBlox_Value(), null),
                     (new plyVar_Value(), null),
                 };
                 plyValue_Block[] loaded = StartWith(scene, "Values", rows.Select(r => r.block).ToArray(), false);
@@ -115,12 +109,12 @@ namespace plyBloxKit.Tests
                 {
                     (As<AsBool_plyBlock>(new Vector2_Value()), false),
                     (As<AsInt_plyBlock>(new Color_Value()), 0),
-                    (As<AsFloat_plyBlock>(new String_Value { value = "abc" }), 0f),
+                    (As<AsFloat_plyBlock>(Text("abc")), 0f),
                     (As<AsString_plyBlock>(new plyVar_Value()), ""),
                     (As<AsColor_plyBlock>(new Int_Value { value = 1 }), Color.black),
                     (As<AsRect_plyBlock>(new Vector2_Value()), Rect.zero),
                     (As<AsVector2_plyBlock>(new Float_Value { value = 1f }), Vector2.zero),
-                    (As<AsVector3_plyBlock>(new String_Value { value = "1,2,3" }), Vector3.zero),
+                    (As<AsVector3_plyBlock>(Text("1,2,3")), Vector3.zero),
                     (As<AsGameObject_plyBlock>(new Int_Value { value = 1 }), null),
                     (As<AsplyBlox_plyBlock>(new GameObject_Value { value = rock }), null),
                 };

@@ -4,6 +4,7 @@ using System.Linq;
 using plyBloxKit;
 using UnityEngine;
 using Xunit;
+using static plyBloxKit.Tests.Scene;
 
 namespace plyBloxKit.Tests
 {
@@ -44,18 +45,13 @@ namespace plyBloxKit.Tests
             return block;
         }
 
-        static GetLocalVar_asSystemObject_plyBlock Local(string varName)
-        {
-            return new GetLocalVar_asSystemObject_plyBlock { varName = varName };
-        }
-
         /// <summary>
         /// Each block in a start event of its own, so that one failing block does not stop the
         /// others. The blox is loaded (Awake) but no frame is run yet.
         /// </summary>
         static plyBlox Load(Scene scene, string name, IEnumerable<plyValue_Block> blocks)
         {
-            plyBlox blox = scene.Blox(name, Scene.State("Main", blocks.Select(b => Scene.Event("On Start", b)).ToArray()));
+            plyBlox blox = scene.Blox(name, Editor.State("Main", blocks.Select(b => Editor.Event("On Start", b)).ToArray()));
             return scene.Run(blox, 0);
         }
 
@@ -184,7 +180,7 @@ namespace plyBloxKit.Tests
                 };
                 List<plyBlock> chain = rows.Select((r, i) => (plyBlock)Get(r.getter, "t" + i)).ToList();
                 chain.Add(Get(typeof(GetTempVar_asInt_plyBlock), "tMissing"));
-                plyBlox blox = scene.Run(scene.Blox("Temps", Scene.State("Main", Scene.Event("Hit", chain.ToArray()))), 0);
+                plyBlox blox = scene.Run(scene.Blox("Temps", Editor.State("Main", Editor.Event("Hit", chain.ToArray()))), 0);
                 plyEvent hitEvent = blox.GetEvent("Hit");
                 for (int i = 0; i < rows.Length; i++) hitEvent.SetTempVarValue("t" + i, rows[i].value);
                 blox.RunEvent("Hit");
