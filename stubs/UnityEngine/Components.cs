@@ -68,16 +68,6 @@ namespace UnityEngine
             states.Add(new AnimationState { name = newName, length = clip.length });
         }
 
-        public bool Play(string animation)
-        {
-            AnimationState state = this[animation];
-            if (state == null) return false;
-            Stop();
-            state.enabled = true;
-            state.weight = state.targetWeight = 1f;
-            return true;
-        }
-
         public bool IsPlaying(string name)
         {
             AnimationState state = this[name];
@@ -203,7 +193,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     /// <summary>Moves over a flat ground plane at y = 0; there are no other colliders.</summary>

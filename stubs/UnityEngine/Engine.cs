@@ -77,7 +77,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogError(e.ToString());
+                Application.Send(e, LogType.Exception);
                 return false;
             }
         }
@@ -114,7 +114,7 @@ namespace UnityEngine
             catch (TargetInvocationException e)
             {
                 // As in Unity, an exception in one message is logged and the loop goes on.
-                Debug.LogError(e.InnerException.ToString());
+                Application.Send(e.InnerException, LogType.Exception);
                 return null;
             }
         }
@@ -152,11 +152,18 @@ namespace UnityEngine
                 b.enableSent = true;
                 Send(b, "OnEnable");
             }
-            else if (!b.enabled && b.enableSent)
+            else if (!b.enabled)
             {
-                b.enableSent = false;
-                Send(b, "OnDisable");
+                SendDisable(b);
             }
+        }
+
+        /// <summary>OnDisable, once, for a behaviour that was sent OnEnable.</summary>
+        static void SendDisable(Behaviour b)
+        {
+            if (!b.enableSent) return;
+            b.enableSent = false;
+            Send(b, "OnDisable");
         }
 
         internal static void ActivationChanged(GameObject go)
@@ -173,11 +180,7 @@ namespace UnityEngine
                 {
                     // Unity stops the coroutines of an object that is switched off.
                     coroutines.RemoveAll(co => co.owner == b);
-                    if (b.enableSent)
-                    {
-                        b.enableSent = false;
-                        Send(b, "OnDisable");
-                    }
+                    SendDisable(b);
                 }
             }
             foreach (Transform child in go.transform.children.ToArray())
@@ -209,11 +212,7 @@ namespace UnityEngine
                 if (b != null)
                 {
                     coroutines.RemoveAll(co => co.owner == b);
-                    if (b.enableSent)
-                    {
-                        b.enableSent = false;
-                        Send(b, "OnDisable");
-                    }
+                    SendDisable(b);
                     if (b.awake) Send(b, "OnDestroy");
                 }
                 component.gameObject.components.Remove(component);
@@ -226,13 +225,13 @@ namespace UnityEngine
         /// copy takes public and [SerializeField] fields, copies lists, arrays and [Serializable]
         /// classes deeply, turns a null list or array into an empty one and shares Unity objects.
         /// </summary>
-        internal static GameObject Clone(GameObject original, string name, Transform parent)
+        internal static GameObject Clone(GameObject original, string name, Transform parent, Vector3 position, Quaternion rotation)
         {
             GameObject go = new GameObject(name);
             go.active = false;
             go.transform.parent = parent;
-            go.transform.position = original.transform.position;
-            go.transform.rotation = original.transform.rotation;
+            go.transform.position = position;
+            go.transform.rotation = rotation;
             foreach (Component c in original.components)
             {
                 if (c is Transform) continue;
@@ -242,7 +241,7 @@ namespace UnityEngine
             }
             foreach (Transform child in original.transform.children)
             {
-                Clone(child.gameObject, child.name, go.transform);
+                Clone(child.gameObject, child.name, go.transform, child.position, child.rotation);
             }
             go.active = original.active;
             if (parent == null && go.activeInHierarchy) ActivationChanged(go);

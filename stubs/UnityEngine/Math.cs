@@ -66,7 +66,6 @@ namespace UnityEngine
         public float b;
         public float a;
 
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }

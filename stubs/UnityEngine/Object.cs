@@ -33,23 +33,24 @@ namespace UnityEngine
         /// <summary>The object goes at the end of the frame in which t seconds have passed.</summary>
         public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
 
+        /// <summary>Any other object than a GameObject or Component, such as an asset, is simply kept.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component).gameObject;
-            go.keptOnLoad = true;
+            Component component = target as Component;
+            GameObject go = component != null ? component.gameObject : target as GameObject;
+            if (go != null) go.keptOnLoad = true;
         }
 
         public static Object Instantiate(Object original)
         {
-            return Engine.Clone((GameObject)original, original.name + "(Clone)", null);
+            Transform t = ((GameObject)original).transform;
+            return Instantiate(original, t.position, t.rotation);
         }
 
+        /// <summary>The clone is placed before it wakes, so its Awake and OnEnable see the position.</summary>
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            GameObject clone = (GameObject)Instantiate(original);
-            clone.transform.position = position;
-            clone.transform.rotation = rotation;
-            return clone;
+            return Engine.Clone((GameObject)original, original.name + "(Clone)", null, position, rotation);
         }
     }
 
@@ -58,8 +59,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
         internal bool keptOnLoad;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
