@@ -24,6 +24,7 @@ public class plyVar_Value : plyValue_Block
 		Run (BlockReturn.OK);
 		return value;
 	}
+
 	public override BlockReturn Run(BlockReturn param)
 	{
 		// Hand on the variable that the plyVar names: local, else temp, else global. Where none
