@@ -396,10 +396,14 @@ namespace plyBloxKit
       {
         return;
       }
+      // The list is emptied before the events run, so a state change made by one of them does not
+      // run them again.
+      List<plyEvent> exiting = exitStateEvents;
+      exitStateEvents = new List<plyEvent>(0);
       stateChanged = false;
-      for (int i = 0; i < exitStateEvents.Count; i++)
+      for (int i = 0; i < exiting.Count; i++)
       {
-        RunEvent(exitStateEvents[i]);
+        RunEvent(exiting[i]);
         if (stateChanged)
         {
           return;

@@ -115,8 +115,8 @@ namespace plyBloxKit.Tests
                 plyState idle = Editor.State("Idle", Editor.Event("On State Enter", Probe("enter idle")),
                     Editor.Event("On State Exit", Probe("exit idle")));
                 plyState alert = Editor.State("Alert", Editor.Event("On State Enter", Probe("enter alert")),
-                    Editor.Event("On State Exit", Probe("exit alert")));
-                plyBlox blox = scene.Run(scene.Blox("Guard", idle, alert), 3);
+                    Editor.Event("On State Exit", Probe("exit alert", "Calm")));
+                plyBlox blox = scene.Run(scene.Blox("Guard", idle, alert, Editor.State("Calm")), 3);
                 Assert.Contains("Log: enter idle ran in Guard", scene.Log);
 
                 blox.SetState("Alert");
@@ -125,8 +125,10 @@ namespace plyBloxKit.Tests
                 scene.Frames(1);
                 Assert.Contains("Log: enter alert ran in Guard", scene.Log);
 
+                // The exit event's own state change runs once; the change asked for still wins.
                 Assert.True(blox.SetCurrentState(idle));
-                Assert.Contains("Log: exit alert ran in Guard", scene.Log);
+                Assert.Equal(1, Count(scene, "Log: exit alert ran in Guard"));
+                Assert.Same(idle, blox.CurrentState);
                 scene.Frames(1);
                 Assert.Equal(2, Count(scene, "Log: enter idle ran in Guard"));
 
