@@ -39,17 +39,14 @@ namespace plyBloxKit
                 // Resolve the target to a GameObject only when no component is cached. An empty
                 // target means the owning object.
                 GameObject go = target == null ? owningBlox.gameObject : target.RunAndGetGameObject();
-                if( go != null )
+                if( go != null ) character = go.GetComponent<CharacterController>();
+                if( character == null)
                 {
-                    character = go.GetComponent<CharacterController>();
-                    if( character == null)
-                    {
-                        // Invalid state makes RunAndGetVector3 return the stored value from then
-                        // on without running again.
-                        blockIsValid = false;
-                        Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
-                        return BlockReturn.Error;
-                    }
+                    // Invalid state makes RunAndGetVector3 return the stored value from then
+                    // on without running again.
+                    blockIsValid = false;
+                    Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
+                    return BlockReturn.Error;
                 }
             }
             

@@ -38,17 +38,14 @@ namespace plyBloxKit
         	{
                 // The target is resolved again on each run unless a component is already cached.
                 GameObject go = target == null ? owningBlox.gameObject : target.RunAndGetGameObject();
-                if( go != null )
+                if( go != null ) character = go.GetComponent<CharacterController>();
+                if( character == null)
                 {
-                    character = go.GetComponent<CharacterController>();
-                    if( character == null)
-                    {
-                        // A missing CharacterController marks the block invalid and returns Error
-                        // before value is set.
-                        blockIsValid = false;
-                        Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
-                        return BlockReturn.Error;
-                    }
+                    // A missing CharacterController marks the block invalid and returns Error
+                    // before value is set.
+                    blockIsValid = false;
+                    Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
+                    return BlockReturn.Error;
                 }
             }
             

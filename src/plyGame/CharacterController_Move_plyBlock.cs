@@ -52,18 +52,15 @@ namespace plyGame
             {
                 GameObject go = target == null ? owningBlox.gameObject : target.RunAndGetGameObject();
                 // If the target resolves to no GameObject the lookup is skipped and character
-                // stays null before Move is called.
-                if( go != null )
+                // stays null, which is reported as an invalid target below.
+                if( go != null ) character = go.GetComponent<CharacterController>();
+                if( character == null)
                 {
-                    character = go.GetComponent<CharacterController>();
-                    if( character == null)
-                    {
-                        // A missing component marks the block invalid and returns Error before
-                        // Move is reached.
-                        blockIsValid = false;
-                        Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
-                        return plyBloxKit.BlockReturn.Error;
-                    }
+                    // A missing GameObject or component marks the block invalid and returns
+                    // Error before Move is reached.
+                    blockIsValid = false;
+                    Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
+                    return plyBloxKit.BlockReturn.Error;
                 }
             }
 

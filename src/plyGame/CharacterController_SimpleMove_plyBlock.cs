@@ -50,19 +50,16 @@ namespace plyGame
             if( character == null )
             {
                 GameObject go = target == null ? owningBlox.gameObject : target.RunAndGetGameObject();
-                // A null GameObject skips the lookup and leaves character null for the SimpleMove
-                // call below.
-                if( go != null )
+                // A null GameObject skips the lookup and leaves character null, which is reported
+                // as an invalid target below.
+                if( go != null ) character = go.GetComponent<CharacterController>();
+                if( character == null)
                 {
-                    character = go.GetComponent<CharacterController>();
-                    if( character == null)
-                    {
-                        // A target without a CharacterController marks the block invalid and
-                        // returns Error before any movement.
-                        blockIsValid = false;
-                        Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
-                        return plyBloxKit.BlockReturn.Error;
-                    }
+                    // A target without a CharacterController marks the block invalid and
+                    // returns Error before any movement.
+                    blockIsValid = false;
+                    Log( LogType.Error, "The Target is invalid. Could not find any Unity CharacterController on it." );
+                    return plyBloxKit.BlockReturn.Error;
                 }
             }
             

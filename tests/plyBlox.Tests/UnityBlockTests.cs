@@ -221,7 +221,12 @@ namespace plyBloxKit.Tests
                     Editor.Event("On Start",
                         new CharacterController_Move_plyBlock(),
                         new CharacterController_SimpleMove_plyBlock(),
-                        new CharacterController_Move_plyBlock { motion = new Vector3_Value(), target = new GameObject_Value { value = plain } })));
+                        new CharacterController_Move_plyBlock { motion = new Vector3_Value(), target = new GameObject_Value { value = plain } }),
+                    Editor.Event("Lost",
+                        new CharacterController_Move_plyBlock { motion = new Vector3_Value(), target = new GameObject_Value() },
+                        new CharacterController_SimpleMove_plyBlock { speed = new Vector3_Value(), target = new GameObject_Value() },
+                        Show(new CharacterController_Velocity_plyBlock { target = new GameObject_Value() }),
+                        Show(new CharacterController_isGrounded_plyBlock { target = new GameObject_Value() }))));
                 scene.Run(blox, 0);
                 Assert.Contains("Error: [Character/CharacterController/Move] in [Hero/Main/On Start]: The motion field must be set.", scene.Log);
                 Assert.Contains("Error: [Character/CharacterController/Simple Move] in [Hero/Main/On Start]: The speed field must be set.", scene.Log);
@@ -252,6 +257,10 @@ namespace plyBloxKit.Tests
                 ReadsController(bot, 1);
 
                 Assert.Contains("Error: [Character/CharacterController/Move] in [Hero/Main/On Start]: The Target is invalid. Could not find any Unity CharacterController on it.", scene.Log);
+
+                // A target that gives no GameObject is an invalid target too.
+                blox.RunEvent("Lost");
+                Assert.Equal(4, scene.Log.FindAll(l => l.EndsWith("/Main/Lost]: The Target is invalid. Could not find any Unity CharacterController on it.")).Count);
             }
         }
     }
