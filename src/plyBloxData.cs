@@ -350,10 +350,9 @@ namespace plyBloxKit {
                 return fdata;
             } else if (type.IsEnum) {
                 fdata.type = FieldDataType.Enum;
-                // The unboxing cast works only for enums whose underlying type is int. Any other
-                // underlying type throws InvalidCastException. On load an Int32 comes back, and
-                // FieldInfo.SetValue can convert it to the enum.
-                int enumVal = (int)value;
+                // Stored as an Int32 whatever the enum's underlying type. On load DeserializeField
+                // turns it back into the enum.
+                int enumVal = Convert.ToInt32(value);
                 fdata.data = plyConversionUtil.GetBytes(enumVal);
                 return fdata;
             } else if (object.ReferenceEquals(type, typeof(bool))) {
@@ -461,7 +460,7 @@ namespace plyBloxKit {
                     // indices and plyBlock field indices stay valid. Links that point at the
                     // missing block resolve to null.
                     blocks.Add(null);
-                    Debug.LogError("The Block Type could not be found: " + this.blockTypes[b] + ". It was used in Blox on: " + owningBlox.gameObject);
+                    Debug.LogError("The Block Type could not be found: " + this.blockTypes[b] + ". It was used in Blox on: " + (owningBlox == null ? null : owningBlox.gameObject));
                 }
             }
             // Finally, we use the link up and block data to set all the block variables/field
@@ -523,7 +522,7 @@ namespace plyBloxKit {
                         try {
                             bfields[j].SetValue(b, fieldVal);
                         } catch (ArgumentException) {
-                            Debug.LogError("The type of Field: ["+dataField.name+"] in Block: ["+b.GetType().ToString()+"] and State: [" + owningState.name + "] of Blox on [" + owningBlox.gameObject.name + "] has changed. Please check and update the block.");
+                            Debug.LogError("The type of Field: ["+dataField.name+"] in Block: ["+b.GetType().ToString()+"] and State: [" + (owningState == null ? null : owningState.name) + "] of Blox on [" + (owningBlox == null ? null : owningBlox.gameObject.name) + "] has changed. Please check and update the block.");
                         }
                     }
                 }
@@ -532,8 +531,9 @@ namespace plyBloxKit {
         ////////////////////////////////////////////////////////////////////////////////////////////////// 
         private object DeserializeField(System.Reflection.FieldInfo field, plyBloxData.FieldData fd, List<plyBlock> _loadedBlocks) {
             // Anything that is not an array, including custom objects, goes through
-            // DeserializeTypeData.
+            // DeserializeTypeData. A saved enum comes back as the field's own enum type.
             if (fd.type == FieldDataType.Array) return this.DeserializeArray(field.FieldType.GetElementType(), fd, _loadedBlocks);
+            else if (fd.type == FieldDataType.Enum && field.FieldType.IsEnum) return Enum.ToObject(field.FieldType, this.DeserializeTypeData(fd, _loadedBlocks));
             else return this.DeserializeTypeData(fd, _loadedBlocks);
         }
         ////////////////////////////////////////////////////////////////////////////////////////////////// 

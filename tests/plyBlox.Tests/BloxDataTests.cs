@@ -9,6 +9,8 @@ namespace plyBloxKit.Tests
 {
     public enum Mood { Calm, Angry }
 
+    public enum Size : byte { Small, Big }
+
     public class Pair
     {
         public int count;
@@ -26,6 +28,7 @@ namespace plyBloxKit.Tests
         [plyBlockField("amount")] public float amount;
         [plyBlockField("text")] public string text;
         [plyBlockField("mood")] public Mood mood;
+        [plyBlockField("size")] public Size size;
         [plyBlockField("area")] public Rect area;
         [plyBlockField("point")] public Vector2 point;
         [plyBlockField("place")] public Vector3 place;
@@ -56,7 +59,7 @@ namespace plyBloxKit.Tests
                 Probe_plyBlock referenced = new Probe_plyBlock { label = "ref" };
                 FieldKinds_plyBlock kinds = new FieldKinds_plyBlock
                 {
-                    flag = true, letter = 'x', number = -7, amount = 2.5f, text = "hi", mood = Mood.Angry,
+                    flag = true, letter = 'x', number = -7, amount = 2.5f, text = "hi", mood = Mood.Angry, size = Size.Big,
                     area = new Rect(1, 2, 3, 4), point = new Vector2(5, 6), place = new Vector3(7, 8, 9),
                     tint = new Color(0.1f, 0.2f, 0.3f, 0.4f), other = referenced, go = go, clip = clip,
                     numbers = new[] { 3, 1, 2 }, moods = new[] { Mood.Angry, Mood.Calm }, pair = new Pair { count = 2, label = "two" }, notSaved = 9
@@ -77,8 +80,8 @@ namespace plyBloxKit.Tests
 
                 FieldKinds_plyBlock k = (FieldKinds_plyBlock)events[0].firstBlock;
                 Assert.NotSame(kinds, k);
-                Assert.Equal(new object[] { true, 'x', -7, 2.5f, "hi", Mood.Angry, new Rect(1, 2, 3, 4), new Vector2(5, 6), new Vector3(7, 8, 9), new Color(0.1f, 0.2f, 0.3f, 0.4f) },
-                    new object[] { k.flag, k.letter, k.number, k.amount, k.text, k.mood, k.area, k.point, k.place, k.tint });
+                Assert.Equal(new object[] { true, 'x', -7, 2.5f, "hi", Mood.Angry, Size.Big, new Rect(1, 2, 3, 4), new Vector2(5, 6), new Vector3(7, 8, 9), new Color(0.1f, 0.2f, 0.3f, 0.4f) },
+                    new object[] { k.flag, k.letter, k.number, k.amount, k.text, k.mood, k.size, k.area, k.point, k.place, k.tint });
                 Assert.Same(go, k.go);
                 Assert.Same(clip, k.clip);
                 Assert.Equal(new[] { 3, 1, 2 }, k.numbers);
@@ -124,6 +127,14 @@ namespace plyBloxKit.Tests
                 Assert.Null(start.firstBlock.next);
                 Assert.Contains("Log: kept ran in Old", scene.Log);
                 Assert.False(scene.Logged("Degrees field should be set."));
+
+                // Loading with no blox or state, where a saved field's type has since changed.
+                plyState moved = Editor.State("Moved", Editor.Event("On Start", new AudioSource_Mute_plyBlock { target = new Component_Value() }, Say("gone")));
+                Saved(moved.data, "blockTypes")[0] = typeof(plyGame.CharacterController_Move_plyBlock).FullName;
+                Saved(moved.data, "blockTypes")[2] = "Removed.Block";
+                Assert.Single(moved.data.Deserialize(null, null, false));
+                Assert.Contains("Error: The Block Type could not be found: Removed.Block. It was used in Blox on: ", scene.Log);
+                Assert.Contains("Error: The type of Field: [target] in Block: [plyGame.CharacterController_Move_plyBlock] and State: [] of Blox on [] has changed. Please check and update the block.", scene.Log);
             }
         }
 
