@@ -32,11 +32,10 @@ namespace plyBloxKit
         
         public override void Created()
         {
-            // Only the target is checked here. Run evaluates value without a null check, so that
-            // field must also be set.
-            blockIsValid = !(target == null);
+            // Run evaluates both the target and the value without a null check.
+            blockIsValid = !(target == null || value == null);
         
-            if( !blockIsValid ) Log( LogType.Error, "The target must be set." );
+            if( !blockIsValid ) Log( LogType.Error, "The target and value must be set." );
         }
         
         public override BlockReturn Run( BlockReturn param )

@@ -45,8 +45,11 @@ namespace plyBloxKit.Tests
                         GetProp(Local("crate"), "Label", true),
                         GetProp(Local("crate"), "Label")),
                     Editor.Event("BadGet", GetProp(new GameObject_Value { value = box }, "Transform.nothing")),
-                    Editor.Event("BadSet", SetProp(Local("crate"), "Nothing.at.all", Text("x")))));
+                    Editor.Event("BadSet", SetProp(Local("crate"), "Nothing.at.all", Text("x"))),
+                    Editor.Event("NoValue", SetProp(Local("crate"), "Count", null))));
                 scene.Run(blox, 0);
+                Assert.Equal(new[] { "Error: [Common/Object/Set Property Value] in [Props/Main/NoValue]: The target and value must be set." }, scene.Log);
+                scene.Log.Clear();
                 blox.SetLocalVarValue("crate", first);
                 blox.RunEvent("Use");
                 blox.SetLocalVarValue("crate", second);
@@ -66,6 +69,7 @@ namespace plyBloxKit.Tests
 
                 blox.RunEvent("BadGet");
                 blox.RunEvent("BadSet");
+                blox.RunEvent("NoValue");
                 Assert.Equal(new[]
                 {
                     "Error: [Common/Object/Get Property Value] in [Props/Main/BadGet]: Error while trying to get value.",
