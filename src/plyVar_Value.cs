@@ -41,9 +41,8 @@ public class plyVar_Value : plyValue_Block
 	{
 		if (!blockIsValid)
 		{
-			// This returns the plyVar itself when invalid, but the value it holds otherwise, so
-			// the result type differs by state.
-			return value;
+			// An invalid block is not run; it returns the value its plyVar holds.
+			return value == null ? null : value.GetValue();
 		}
 		Run (BlockReturn.OK);
 		// This throws if value is null.
