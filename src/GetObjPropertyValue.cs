@@ -39,7 +39,7 @@ namespace plyBloxKit
         public override BlockReturn Run( BlockReturn param )
         {
         	// The target is resolved only when nothing is cached. With caching off it is cleared
-        	// after each successful read.
+        	// after each read.
         	if( cachedTarget == null )
         	{
             	cachedTarget = target.RunAndGetValue();
@@ -54,12 +54,11 @@ namespace plyBloxKit
 			// it may keep its resolved path.
 			if( !propertyData.GetValue( ref value, cachedTarget, cacheTarget ) )
 			{
+				if( !cacheTarget ) cachedTarget = null;
             	Log( LogType.Error, "Error while trying to get value." );
             	return BlockReturn.Error;
 			}
 			
-			// Clearing happens only on success. The early Error return keeps the current cached
-			// target.
 			if( !cacheTarget )
 				cachedTarget = null;
 			

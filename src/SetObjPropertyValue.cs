@@ -41,7 +41,7 @@ namespace plyBloxKit
         public override BlockReturn Run( BlockReturn param )
         {
             // The target is resolved only when nothing is cached. With caching off it is cleared
-            // after a successful set, so each such run resolves it again.
+            // after each set, so each such run resolves it again.
             if( cachedTarget == null )
             {
             	cachedTarget = target.RunAndGetValue();
@@ -56,12 +56,11 @@ namespace plyBloxKit
 			// path it keeps.
 			if( !propertyData.SetValue( value.RunAndGetValue(), cachedTarget, cacheTarget ) )
 			{
+				if( !cacheTarget ) cachedTarget = null;
             	Log( LogType.Error, "Error while trying to set value." );
             	return BlockReturn.Error;
 			}
 			
-			// The reference is cleared only after a successful set. The early Error return leaves
-			// a stale target in place.
 			if( !cacheTarget )
 				cachedTarget = null;
 			
