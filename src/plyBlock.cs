@@ -948,11 +948,11 @@ namespace plyBloxKit
 
         public override void Initialise()
         {
-            if (cacheState)
+            if (cacheState && stateName != null)
             {
                 // Initialise runs after Created, so with cacheState the String block is evaluated
-                // once and hashed here. Later changes to the name are ignored. This relies on
-                // stateName being set, which Created checks.
+                // once and hashed here. Later changes to the name are ignored. With no state name
+                // the block is already invalid, as Created logged.
                 stateId = Animator.StringToHash(stateName.RunAndGetString());
             }
         }
@@ -1044,7 +1044,7 @@ namespace plyBloxKit
 
         public override void Initialise()
         {
-            if (cacheState)
+            if (cacheState && stateName != null)
             {
                 // The hash is computed once at startup, so the state name must already hold its
                 // final value when Initialise runs.
