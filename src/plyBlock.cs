@@ -434,6 +434,8 @@ namespace plyBloxKit
 
         public override BlockReturn Run(BlockReturn param)
         {
+            // Only on the first lookup, or after a reset when not caching, is the clip checked
+            // against aniName.
             if (ani == null)
             {
                 Component c = aniTarget == null ? owningBlox.gameObject.animation : aniTarget.RunAndGetComponent(); //The animation:
@@ -443,6 +445,22 @@ namespace plyBloxKit
                 {
                     blockIsValid = false;
                     Log(LogType.Error, "Target is invalid."); //Or not found
+                    return BlockReturn.Error;
+                }
+                //check anim exists; a name from the String block is checked below, once it is read
+                bool chk = !aniName.IsValid();
+                foreach (AnimationState anistate in ani)
+                {
+                    if (anistate.name.Equals(aniName.name))
+                    {
+                        chk = true;
+                        break;
+                    }
+                }
+                if (!chk)
+                {
+                    blockIsValid = false;
+                    Log(LogType.Error, "The named animation was not found."); //Or not found
                     return BlockReturn.Error;
                 }
             }
