@@ -52,7 +52,7 @@ namespace plyBloxKit
 		{
 			// The name is hashed once here, so with cacheParam a later change to the name string
 			// is never seen.
-			if ( cacheParam )
+			if ( cacheParam && paramName != null )
 				paramId = Animator.StringToHash( paramName.RunAndGetString() );
 		}
 		
