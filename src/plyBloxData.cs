@@ -141,7 +141,7 @@ namespace plyBloxKit {
             bd.unityObjects = new List<UnityEngine.Object>(0);
             for (int i = 0; i < this.unityObjects.Count; i++) bd.unityObjects.Add(this.unityObjects[i]);
             bd.arrayData = new List<FieldData>(0);
-            for (int i = 0; i < this.arrayData.Count; i++) bd.arrayData.Add(this.arrayData[i].Copy());
+            for (int i = 0; i < this.arrayData.Count; i++) bd.arrayData.Add(this.arrayData[i] == null ? null : this.arrayData[i].Copy());
             bd.arrayDataNfo = new List<ArrayNfo>(0);
             for (int i = 0; i < this.arrayDataNfo.Count; i++) bd.arrayDataNfo.Add(this.arrayDataNfo[i].Copy());
             bd.customData = new List<FieldData>(0);

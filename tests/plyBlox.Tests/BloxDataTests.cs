@@ -39,14 +39,15 @@ namespace plyBloxKit.Tests
         [plyBlockField("numbers")] public int[] numbers;
         [plyBlockField("moods")] public Mood[] moods;
         [plyBlockField("pair")] public Pair pair;
+        [plyBlockField("pairs")] public Pair[] pairs;
         public int notSaved;
     }
 
     public class BloxDataTests
     {
-        static List<string> Saved(plyBloxData data, string list)
+        static List<T> Saved<T>(plyBloxData data, string list)
         {
-            return (List<string>)typeof(plyBloxData).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
+            return (List<T>)typeof(plyBloxData).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
         }
 
         [Fact]
@@ -62,7 +63,7 @@ namespace plyBloxKit.Tests
                     flag = true, letter = 'x', number = -7, amount = 2.5f, text = "hi", mood = Mood.Angry, size = Size.Big,
                     area = new Rect(1, 2, 3, 4), point = new Vector2(5, 6), place = new Vector3(7, 8, 9),
                     tint = new Color(0.1f, 0.2f, 0.3f, 0.4f), other = referenced, go = go, clip = clip,
-                    numbers = new[] { 3, 1, 2 }, moods = new[] { Mood.Angry, Mood.Calm }, pair = new Pair { count = 2, label = "two" }, notSaved = 9
+                    numbers = new[] { 3, 1, 2 }, moods = new[] { Mood.Angry, Mood.Calm }, pair = new Pair { count = 2, label = "two" }, pairs = new[] { null, new Pair { count = 1 } }, notSaved = 9
                 };
                 Debug_plyBlock inside = Say("inside");
                 Comment_plyBlock container = Editor.Children(new Comment_plyBlock(), inside);
@@ -88,6 +89,8 @@ namespace plyBloxKit.Tests
                 Assert.Equal(new[] { Mood.Angry, Mood.Calm }, k.moods);
                 Assert.Equal(2, k.pair.count);
                 Assert.Equal("two", k.pair.label);
+                Assert.Null(k.pairs[0]);
+                Assert.Equal(1, k.pairs[1].count);
                 Assert.Equal(0, k.notSaved);
                 Assert.Contains("Log: ref created", scene.Log);
 
@@ -115,8 +118,8 @@ namespace plyBloxKit.Tests
             using (Scene scene = new Scene())
             {
                 plyState state = Editor.State("Main", Editor.Event("Gone", new Mathf_Deg2Rad_plyBlock()), Editor.Event("On Start", new Probe_plyBlock { label = "kept" }, Say("after")));
-                Saved(state.data, "eventTypes")[0] = "Removed.Event";
-                Saved(state.data, "blockTypes")[2] = "Removed.Block";
+                Saved<string>(state.data, "eventTypes")[0] = "Removed.Event";
+                Saved<string>(state.data, "blockTypes")[2] = "Removed.Block";
 
                 plyBlox blox = scene.Run(scene.Blox("Old", state), 2);
 
@@ -130,8 +133,8 @@ namespace plyBloxKit.Tests
 
                 // Loading with no blox or state, where a saved field's type has since changed.
                 plyState moved = Editor.State("Moved", Editor.Event("On Start", new AudioSource_Mute_plyBlock { target = new Component_Value() }, Say("gone")));
-                Saved(moved.data, "blockTypes")[0] = typeof(plyGame.CharacterController_Move_plyBlock).FullName;
-                Saved(moved.data, "blockTypes")[2] = "Removed.Block";
+                Saved<string>(moved.data, "blockTypes")[0] = typeof(plyGame.CharacterController_Move_plyBlock).FullName;
+                Saved<string>(moved.data, "blockTypes")[2] = "Removed.Block";
                 Assert.Single(moved.data.Deserialize(null, null, false));
                 Assert.Contains("Error: The Block Type could not be found: Removed.Block. It was used in Blox on: ", scene.Log);
                 Assert.Contains("Error: The type of Field: [target] in Block: [plyGame.CharacterController_Move_plyBlock] and State: [] of Blox on [] has changed. Please check and update the block.", scene.Log);
