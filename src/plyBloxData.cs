@@ -518,10 +518,10 @@ namespace plyBloxKit {
                     // Fields are matched by name, so renaming a block field drops its saved value
                     // without any error.
                     if (bfields[j].Name.Equals(dataField.name)) {
-                        object fieldVal = this.DeserializeField(bfields[j], dataField, _loadedBlocks);
                         try {
+                            object fieldVal = this.DeserializeField(bfields[j], dataField, _loadedBlocks);
                             bfields[j].SetValue(b, fieldVal);
-                        } catch (ArgumentException) {
+                        } catch (Exception e) when (e is ArgumentException || e is InvalidCastException) {
                             Debug.LogError("The type of Field: ["+dataField.name+"] in Block: ["+b.GetType().ToString()+"] and State: [" + (owningState == null ? null : owningState.name) + "] of Blox on [" + (owningBlox == null ? null : owningBlox.gameObject.name) + "] has changed. Please check and update the block.");
                         }
                     }

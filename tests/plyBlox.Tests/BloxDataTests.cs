@@ -138,6 +138,15 @@ namespace plyBloxKit.Tests
                 Assert.Single(moved.data.Deserialize(null, null, false));
                 Assert.Contains("Error: The Block Type could not be found: Removed.Block. It was used in Blox on: ", scene.Log);
                 Assert.Contains("Error: The type of Field: [target] in Block: [plyGame.CharacterController_Move_plyBlock] and State: [] of Blox on [] has changed. Please check and update the block.", scene.Log);
+
+                // Saved arrays whose field has since become a plain field, or an array of another type.
+                plyState changed = Editor.State("Changed", Editor.Event("On Start", new FieldKinds_plyBlock { numbers = new[] { 1 } }));
+                List<plyBloxData.FieldData> fields = Saved<plyBloxData.FieldData>(changed.data, "blockData");
+                fields.Find(f => f.name == "numbers").name = "pairs";
+                fields.Find(f => f.name == "moods").name = "text";
+                Assert.Single(changed.data.Deserialize(null, null, false));
+                Assert.Contains("Error: The type of Field: [pairs] in Block: [plyBloxKit.Tests.FieldKinds_plyBlock] and State: [] of Blox on [] has changed. Please check and update the block.", scene.Log);
+                Assert.Contains("Error: The type of Field: [text] in Block: [plyBloxKit.Tests.FieldKinds_plyBlock] and State: [] of Blox on [] has changed. Please check and update the block.", scene.Log);
             }
         }
 
